@@ -1,0 +1,70 @@
+using Garrolor.CH.Utils.Result;
+using log4net;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+
+namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services.Map
+{
+	public class ImageService
+	{
+		private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+		public static Result<byte[]> MergeImagesAndConvert(byte[] foregroundContent, List<byte[]> layerContents, ImageFormat imageFormat)
+		{
+			layerContents.Reverse();
+			layerContents.Add(foregroundContent);
+
+			Image mergedImage = null;
+
+			foreach (var content in layerContents)
+			{
+				if (content != null)
+				{
+					try
+					{
+						if (mergedImage == null)
+						{
+							using (var firstLayerContentStream = new MemoryStream(content))
+							{
+								mergedImage = Image.FromStream(firstLayerContentStream);
+							}
+						}
+						else
+						{
+							Image otherLayerContentImage;
+							using (var otherLayerContentStream = new MemoryStream(content))
+							{
+								otherLayerContentImage = Image.FromStream(otherLayerContentStream);
+							}
+							Graphics layerGraphics = Graphics.FromImage(mergedImage);
+							layerGraphics.DrawImage(otherLayerContentImage, new Point(0, 0));
+						}
+					}
+					catch (Exception ex)
+					{
+						string name = System.Text.Encoding.UTF8.GetString(content);
+						Log.Error("WMS request error: " + name, ex);
+						return Result<byte[]>.FromError("WMS request error");
+					}
+				}
+			}
+
+			if (mergedImage == null)
+			{
+				return Result<byte[]>.FromError("Merged image is null");
+			}
+			else
+			{
+				using (var mergedImageStream = new MemoryStream())
+				{
+					mergedImage.Save(mergedImageStream, imageFormat);
+					return Result<byte[]>.FromValue(mergedImageStream.ToArray());
+				}
+			}
+		}
+	}
+}

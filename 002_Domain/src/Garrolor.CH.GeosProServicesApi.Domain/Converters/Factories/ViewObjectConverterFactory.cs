@@ -1,0 +1,15 @@
+using Garrolor.CH.GeosProServicesApi.Domain.Models.Settings;
+using Garrolor.CH.GeosProServicesApi.Domain.Services;
+using Garrolor.CH.GeosProServicesApi.Persistence.Configuration;
+
+namespace Garrolor.CH.GeosProServicesApi.Domain.Converters.Factories
+{
+    public class ViewObjectConverterFactory : IViewObjectConverterFactory
+    {
+        /// <inheritdoc />
+        public IViewObjectConverter CreateViewObjectConverter(DatabaseType databaseType, G5TableSettings tableSettings, IVisibleColumnsService visibleColumnsService)
+        {
+            return new ViewObjectConverter(databaseType, tableSettings, visibleColumnsService);
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace Garrolor.CH.GeosProServicesApi.Domain.Models.Map {
+    public enum MapLayerType { Wms }
+}

@@ -1,0 +1,9 @@
+using Garrolor.CH.GeosProServicesApi.Providers.Dialog;
+
+namespace Garrolor.CH.GeosProServicesApi.Providers.Factories.Dialog
+{
+    public interface IDialogDataProviderFactory
+    {
+        IDialogDataProvider CreateProvider(string databaseAlias);
+    }
+}

@@ -1,0 +1,9 @@
+using Garrolor.CH.GeosProServicesApi.Persistence.Data;
+
+namespace Garrolor.CH.GeosProServicesApi.Providers.Factories
+{
+    public interface IDataModelProviderFactory
+    {
+        IDataModelProvider GetProvider(string databaseAlias);
+    }
+}

@@ -1,0 +1,9 @@
+using Garrolor.CH.GeosProServicesApi.Providers.Settings;
+
+namespace Garrolor.CH.GeosProServicesApi.Providers.Factories.Settings
+{
+    public interface IPermissionSettingsProviderFactory
+    {
+        IPermissionSettingsProvider CreateProvider(string databaseAlias);
+    }
+}

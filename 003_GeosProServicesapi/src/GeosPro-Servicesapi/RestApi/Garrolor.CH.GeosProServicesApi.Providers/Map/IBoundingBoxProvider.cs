@@ -1,0 +1,7 @@
+namespace Garrolor.CH.GeosProServicesApi.Providers.Map
+{
+    public interface IBoundingBoxProvider
+    {
+        string GetBoundingBox(string queryString);
+    }
+}

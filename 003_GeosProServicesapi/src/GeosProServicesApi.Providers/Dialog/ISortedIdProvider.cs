@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
+{
+    public interface ISortedIdProvider
+    {
+        IDictionary<string, object> GetSortValuesByIdFromTable(
+            string tableName,
+            string idColumn,
+            string sortColumn,
+            ISet<string> ids);
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Garrolor.CH.Utils.Sql.SqlKata;
+
+namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
+{
+    public sealed class SortedIdProvider : ISortedIdProvider
+    {
+        private readonly IQueryFactory _queryFactory;
+
+        public SortedIdProvider(IQueryFactory queryFactory)
+        {
+            _queryFactory = queryFactory;
+        }
+
+        public IDictionary<string, object> GetSortValuesByIdFromTable(
+            string tableName,
+            string idColumn,
+            string sortColumn,
+            ISet<string> ids)
+        {
+            try
+            {
+                IQuery query = _queryFactory.Query(tableName).Select(idColumn, sortColumn).WhereNotNull(idColumn);
+
+                if (ids.Any())
+                    query = query.WhereIn(idColumn, ids);
+
+                var dictionary = query.Get().Cast<IDictionary<string, object>>()
+                    .ToDictionary(l => l[idColumn].ToString(), l => l[sortColumn]);
+
+                return dictionary;
+            }
+            catch (Exception exception)
+            {
+                throw new Exception("id list query failed", exception);
+            }
+        }
+    }
+}

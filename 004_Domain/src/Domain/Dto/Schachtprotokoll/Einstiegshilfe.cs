@@ -1,0 +1,8 @@
+namespace Garrolor.CH.GeosProServicesApi.Domain.Dto.Schachtprotokoll
+{
+    public class Einstiegshilfe
+    {
+        public string Bezeichnung { get; set; }
+        public string Art { get; set; }
+    }
+}

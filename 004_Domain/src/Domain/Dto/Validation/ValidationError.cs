@@ -1,0 +1,16 @@
+namespace Garrolor.CH.GeosProServicesApi.Domain.Dto.Validation
+{
+    public enum ValidationError
+    {
+        Internal,
+        DataType,
+        Limits,
+        Null,
+        Precision,
+        Required,
+        GeometryType,
+        WktIsInvalid,
+        EPointConstraint,
+        ETopoAreaOverlap
+    }
+}

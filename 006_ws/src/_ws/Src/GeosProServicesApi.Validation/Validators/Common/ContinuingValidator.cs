@@ -1,0 +1,13 @@
+using Garrolor.CH.GeosProServicesApi.Domain.Dto.Dialog;
+using Garrolor.CH.GeosProServicesApi.Domain.Dto.Validation;
+
+namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Common
+{
+    public abstract class ContinuingValidator : ValidatorBase
+    {
+        public override bool IsBreaking()
+        {
+            return false;
+        }
+    }
+}
