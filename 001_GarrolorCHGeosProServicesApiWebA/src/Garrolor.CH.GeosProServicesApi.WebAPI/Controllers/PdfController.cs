@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
-using Garrolor.CH.GeosProServicesApi.WebAPI.Constants;
 using Garrolor.CH.GeosProServicesApi.WebAPI.Properties;
 using Garrolor.CH.Utils.Extensions;
 using log4net;

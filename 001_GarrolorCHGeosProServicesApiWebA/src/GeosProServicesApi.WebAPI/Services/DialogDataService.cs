@@ -131,7 +131,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
 				} while (batchSkip * SqlParameterLimitsService.MaxAllowedIdParameters < unfilteredAndUnsortedIds.Count);
 			}
 
-			var filteredAndUnsortedIds = filteredUnsortedIds.ToImmutableList();
+			IList<string> filteredAndUnsortedIds = filteredUnsortedIds.ToImmutableList();
 			if (!string.IsNullOrEmpty(args.SortColumn))
 			{
 				filteredAndUnsortedIds = _sortDataService.SortValuesBySortColumn(databaseConfiguration, schema, args, filteredUnsortedIds, visibleColumnsService);
@@ -177,7 +177,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
 
 			var id = string.Empty;
 
-			var fieldGroup = viewObjectConverter.CreateFieldGroup(schema, columnSuffixesByRelation, id, default, lookupRecords);
+			var fieldGroup = viewObjectConverter.CreateFieldGroup(schema, columnSuffixesByRelation, id, default, lookupRecords, false);
 
 			var idColumn = schema.Columns[args.IdColumn];
 			var idField = fieldGroup.FieldObjects.FirstOrDefault(fieldObject => fieldObject.DbName == idColumn.Name);

@@ -390,11 +390,11 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
       }
       var tableSchema = tableSchemaResult.Value;
       Result<string> generateOidResult;
-      if (tableSchema.InterlisVersion == InterlisVersion.Ili1 && tableSchema.PrimaryKey.TypeOid == "G5SYS_GIDType")
+      if (tableSchema.InterlisVersion == InterlisVersion.Interlis1 && tableSchema.PrimaryKey.TypeOid == "G5SYS_GIDType")
       {
         generateOidResult = Generator.CreateOid(OidType.Expli1, null);
       }
-      else if (tableSchema.InterlisVersion == InterlisVersion.Ili2_3 && tableSchema.PrimaryKey.TypeOid == "STANDARDOID")
+      else if (tableSchema.InterlisVersion == InterlisVersion.Interlis2 && tableSchema.PrimaryKey.TypeOid == "STANDARDOID")
       {
         var tableInfoResult = dataModelProvider.GetInfosByTableName(viewObject.FieldGroup.TableName);
         if (!tableInfoResult.Success)

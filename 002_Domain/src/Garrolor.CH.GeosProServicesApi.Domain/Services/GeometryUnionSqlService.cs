@@ -27,7 +27,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Services
                                 $"GeomUnions (GeomUnion) AS (SELECT geometry::UnionAggregate(Geom) FROM Geoms)" +
                                 $" SELECT GeomUnion.STEnvelope().STAsText() AS {BoundingBoxConstants.BoundingBoxAttribute} FROM GeomUnions;";
                     break;
-                case DatabaseType.PostgreSql:
+                case DatabaseType.PostGreSQL:
                     string geoms = $"(with source as (select j from unnest(ARRAY ['{string.Join("','", escapedWkts)}']) as j), geoms as (select ST_GeomFromText(j) as g from source) select ST_Union(g) from geoms)";
                     statement = $"select ST_AsText(ST_Extent({geoms})) as {BoundingBoxConstants.BoundingBoxAttribute};";
                     break;

@@ -1,14 +1,10 @@
+using System.Collections.Generic;
 using Garrolor.CH.GeosProServicesApi.Domain.Constants;
-using Garrolor.CH.GeosProServicesApi.Domain.Enums;
-using Garrolor.CH.GeosProServicesApi.Domain.Extensions;
+using Garrolor.CH.GeosProServicesApi.Domain.Dto;
+using Garrolor.CH.GeosProServicesApi.Domain.Models.Data;
+using Garrolor.CH.GeosProServicesApi.Domain.Models.Settings;
 using Garrolor.CH.GeosProServicesApi.Domain.ReportSources;
 using Garrolor.CH.GeosProServicesApi.Persistence.Configuration;
-using Garrolor.CH.GeosProServicesApi.Persistence.Database.Repositories;
-using Garrolor.CH.GeosProServicesApi.Persistence.Entities;
-using Garrolor.CH.GeosProServicesApi.Persistence.Entities.Reports;
-using Garrolor.CH.GeosProServicesApi.Persistence.QueryDtos;
-using Garrolor.CH.GeosProServicesApi.Persistence.QueryDtos.Enums;
-using Garrolor.CH.GeosProServicesApi.Persistence.QueryDtos.Reports;
 
 namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
 {
@@ -21,6 +17,11 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
         {
             _sources = sources;
             _schachtprotokollConstants = new SchachtprotokollConstants(databaseType);
+        }
+
+        public IReport ConvertReport(IDictionary<string, TableSchema> schemas, G5TableSettings reportSettings, IList<dynamic> queryResult)
+        {
+            return SchachtprotokollConverter.ConvertReport(_sources, _schachtprotokollConstants, schemas, queryResult);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
         {
             _geosProConstants = new GeosProConstants(databaseType);
             _tableSettings = tableSettings;
-            _dialogSettings = _tableSettings.TableSettingsToDictionary();
+            _dialogSettings = G5SettingsConverter.TableSettingsToDictionary(_tableSettings);
             _sortIndexLookup = ColumnSortOrderService.GetSortIndexLookup(tableSettings);
             _visibleColumnsService = visibleColumnsService;
         }

@@ -177,9 +177,9 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
         {
             switch (_databaseType)
             {
-                case DatabaseType.SQLSERVER:
+                case DatabaseType.SqlServer:
                     return ($"{qualifiedGeometry}.STAsText() AS {geometryAlias}", true);
-                case DatabaseType.POSTGRES:
+                case DatabaseType.PostGreSQL:
                     var escapedGeometry = SqlNameUtils.Escape(qualifiedGeometry ?? "");
                     return ($"ST_AsText({escapedGeometry}) AS [{geometryAlias}]", true);
                 default:
@@ -192,9 +192,9 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
             var finalColumnName = $"{pointAlias}{postfix}";
             switch (_databaseType)
             {
-                case DatabaseType.SQLSERVER:
+                case DatabaseType.SqlServer:
                     return ($"{qualifiedPoint}_SPA.STAsText() AS {finalColumnName}", true);
-                case DatabaseType.POSTGRES:
+                case DatabaseType.PostGreSQL:
                     var escapedColumnName = SqlNameUtils.Escape($"{qualifiedPoint}_spa");
                     return ($"ST_AsText({escapedColumnName}) AS [{finalColumnName}]", true);
                 default:
@@ -285,7 +285,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
                         break;
                     case "ePoint":
                         var spaDbName = fieldObject.DbName + "_SPA";
-                        if (_databaseType == DatabaseType.POSTGRES) { spaDbName = fieldObject.DbName + "_spa"; }
+                        if (_databaseType == DatabaseType.PostGreSQL) { spaDbName = fieldObject.DbName + "_spa"; }
                         data.Add(spaDbName, UnsafeLiteral(GeometryUtils.UpdateGeometryFieldFromWkt(_databaseType,
                             fieldObject.Value), false));
                         break;

@@ -7,6 +7,8 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Deserializers.InterlisModel
     using System.Collections.Generic;
     using System.Linq;
     using Attribute = Garrolor.CH.GeosProServicesApi.Domain.Models.ExportSchema.Attribute;
+    using EGeometry = Garrolor.CH.GeosProServicesApi.Domain.Models.EGeometry;
+    using EPoint = Garrolor.CH.GeosProServicesApi.Domain.Models.EPoint;
 
     /// <summary>
     ///     Creates a <see cref="DataModel"/> from a parsed Interlis export schema.

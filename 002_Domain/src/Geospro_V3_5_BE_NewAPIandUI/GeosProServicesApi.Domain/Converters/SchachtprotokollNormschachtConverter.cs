@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using Castle.Core.Logging;
 using Garrolor.CH.GeosProServicesApi.Domain.Constants;
+using Garrolor.CH.GeosProServicesApi.Domain.Dto;
+using Garrolor.CH.GeosProServicesApi.Domain.Models.Data;
+using Garrolor.CH.GeosProServicesApi.Domain.Models.Settings;
 using Garrolor.CH.GeosProServicesApi.Domain.ReportSources;
 using Garrolor.CH.GeosProServicesApi.Persistence.Configuration;
 
@@ -13,6 +17,11 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
         {
             _sources = sources;
             _schachtprotokollConstants = new SchachtprotokollConstants(databaseType);
+        }
+
+        public IReport ConvertReport(IDictionary<string, TableSchema> schemas, G5TableSettings reportSettings, IList<dynamic> queryResult)
+        {
+            return SchachtprotokollConverter.ConvertReport(_sources, _schachtprotokollConstants, schemas, queryResult);
         }
     }
 }

@@ -1,8 +1,5 @@
 using Garrolor.CH.GeosProServicesApi.Domain.Models.Data;
 using Garrolor.CH.GeosProServicesApi.Domain.Models.Settings;
-using Garrolor.CH.Utils.GeosPro.Creator.Tooling.Services.Domain.Utilities;
-using Garrolor.CH.Utils.GeosPro.Sia405.Creator;
-using Garrolor.CH.Utils.GeosPro.Sia405.Field;
 
 namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
 {

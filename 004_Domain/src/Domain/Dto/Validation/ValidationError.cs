@@ -11,6 +11,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Dto.Validation
         GeometryType,
         WktIsInvalid,
         EPointConstraint,
-        ETopoAreaOverlap
+        ETopoAreaOverlap,
+        PgError
     }
 }

@@ -32,7 +32,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Utils
             return someString;
         }
 
-        public static string GetPartOfStringByDelimiter(string someString, char delimiter, int part)
+        public static string GetPartOfStringByDelimiter(this string someString, char delimiter, int part)
         {
             if (!string.IsNullOrEmpty(someString) && someString.Contains(delimiter))
             {
@@ -41,7 +41,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Utils
             return someString;
         }
 
-        public static string GetFieldName(string name, int suffix)
+        public static string GetFieldName(this string name, int suffix)
         {
             return suffix > 0 ? $"{name}_{suffix}" : name;
         }
@@ -49,20 +49,20 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Utils
         public static bool FieldIsVisible(G5Setting visibleSetting)
         {
             return visibleSetting?.Value != null 
-                && visibleSetting.GetSettingsName().Equals(G5SettingsConstants.Visible, StringComparison.InvariantCulture) 
+                && G5SettingsConverter.GetSettingsName(visibleSetting).Equals(G5SettingsConstants.Visible, StringComparison.InvariantCulture) 
                 && visibleSetting.Value.Equals(bool.TrueString, StringComparison.InvariantCultureIgnoreCase);
         }
 
         public static bool FieldIsLookup(G5Setting lookupModeSetting)
         {
             return lookupModeSetting?.Value != null 
-                && lookupModeSetting.GetSettingsName().Equals(G5SettingsConstants.LookupMode, StringComparison.InvariantCulture) 
+                && G5SettingsConverter.GetSettingsName(lookupModeSetting).Equals(G5SettingsConstants.LookupMode, StringComparison.InvariantCulture) 
                 && lookupModeSetting.Value.Equals("1", StringComparison.InvariantCultureIgnoreCase);
         }
 
         public static IList<string> GetLookupAttributeNames(G5Setting lookupAttributSetting)
         {
-            if (lookupAttributSetting?.Value != null && lookupAttributSetting.GetSettingsName().Equals(G5SettingsConstants.LookupAttribut, StringComparison.InvariantCulture))
+            if (lookupAttributSetting?.Value != null && G5SettingsConverter.GetSettingsName(lookupAttributSetting).Equals(G5SettingsConstants.LookupAttribut, StringComparison.InvariantCulture))
             {
                 return lookupAttributSetting.Value.Split(G5SettingsConstants.StringDelimiter, StringSplitOptions.None).Skip(1).Where(value => !string.IsNullOrEmpty(value)).ToList();
             }

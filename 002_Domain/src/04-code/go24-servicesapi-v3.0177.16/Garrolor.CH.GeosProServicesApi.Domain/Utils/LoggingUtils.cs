@@ -1,4 +1,3 @@
-using Garrolor.CH.GeosProServicesApi.Domain.Models.Logs;
 using Garrolor.CH.Utils.Sql.SqlKata;
 using SqlKata;
 
@@ -6,7 +5,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Utils
 {
     public static class LoggingUtils
     {
-        public static SqlResult CompileQueryForLog(IQuery query, IQueryFactory queryFactory)
+        public static SqlResult CompileQueryForLog(this IQuery query, IQueryFactory queryFactory)
         {
             return query.IsMock ? null : queryFactory.Compiler.Compile(query.Query);
         }

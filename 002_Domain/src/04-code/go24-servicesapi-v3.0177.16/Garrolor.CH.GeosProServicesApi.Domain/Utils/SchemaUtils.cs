@@ -1,4 +1,3 @@
-using Garrolor.CH.GeosProServicesApi.Domain.Exceptions;
 using Garrolor.CH.GeosProServicesApi.Domain.Models.Data;
 using Garrolor.CH.GeosProServicesApi.Domain.Models.ExportSchema;
 using Garrolor.CH.GeosProServicesApi.Domain.Models.Settings;

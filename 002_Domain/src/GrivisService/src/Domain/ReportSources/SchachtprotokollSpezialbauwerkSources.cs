@@ -29,7 +29,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.ReportSources
                     ConstructTableName(SchachtprotokollConstants.Rohrprofil)
                 };
 
-                if (ModelVersion == InterlisModelVersion.Version1)
+                if (ModelVersion == InterlisModelVersion.VEI)
                 {
                     tables.AddRange(new List<string>
                     {
@@ -42,7 +42,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.ReportSources
                         ConstructTableName(SchachtprotokollConstants.GenossenschaftKorporation)
                     });
                 }
-                else if (ModelVersion == InterlisModelVersion.Version2)
+                else if (ModelVersion == InterlisModelVersion.AVT)
                 {
                     tables.AddRange(new List<string>
                     {
@@ -63,40 +63,40 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.ReportSources
                 new LeftJoin(GetSchemaForName(schemas, SchachtprotokollConstants.Deckel), SchachtprotokollConstants.AbwasserbauwerkRef, ConstructTableName(SchachtprotokollConstants.Spezialbauwerk)),
                 new LeftJoin(GetSchemaForName(schemas, SchachtprotokollConstants.Einstiegshilfe), SchachtprotokollConstants.AbwasserbauwerkRef, ConstructTableName(SchachtprotokollConstants.Spezialbauwerk)),
                 new LeftJoin(GetSchemaForName(schemas, SchachtprotokollConstants.Haltungspunkt), SchachtprotokollConstants.AbwassernetzelementRef, ConstructTableName(SchachtprotokollConstants.Abwasserknoten)),
-                new LeftJoin(GetSchemaForName(schemas, SchachtprotokollConstants.Haltung), SchachtprotokollConstants.VonHaltungspunktRef, null, prefix: "Von"),
-                new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Haltung), SchachtprotokollConstants.RohrprofilRef, null, prefix: "Von", foreignPrefix: "Von"),
-                new LeftJoin(GetSchemaForName(schemas, SchachtprotokollConstants.Haltung), SchachtprotokollConstants.NachHaltungspunktRef, null, prefix: "Nach"),
-                new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Haltung), SchachtprotokollConstants.RohrprofilRef, null, prefix: "Nach", foreignPrefix: "Nach"),
+                new LeftJoin(GetSchemaForName(schemas, SchachtprotokollConstants.Haltung), SchachtprotokollConstants.VonHaltungspunktRef, null, joinedTableAlias: "Von"),
+                new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Haltung), SchachtprotokollConstants.RohrprofilRef, null, joinedTableAlias: "Von", tableAlias: "Von"),
+                new LeftJoin(GetSchemaForName(schemas, SchachtprotokollConstants.Haltung), SchachtprotokollConstants.NachHaltungspunktRef, null, joinedTableAlias: "Nach"),
+                new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Haltung), SchachtprotokollConstants.RohrprofilRef, null, joinedTableAlias: "Nach", tableAlias: "Nach"),
             };
 
-            if (ModelVersion == InterlisModelVersion.Version1)
+            if (ModelVersion == InterlisModelVersion.VEI)
             {
                 joins.AddRange(new List<Join>
                 {
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Gemeinde), prefix: "Eigentuemer"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Kanton), prefix: "Eigentuemer"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Amt), prefix: "Eigentuemer"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Privat), prefix: "Eigentuemer"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Abwasserverband), prefix: "Eigentuemer"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Abwasserreinigungsanlage), prefix: "Eigentuemer"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.GenossenschaftKorporation), prefix: "Eigentuemer"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Gemeinde), prefix: "Betreiber"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Kanton), prefix: "Betreiber"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Amt), prefix: "Betreiber"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Privat), prefix: "Betreiber"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Abwasserverband), prefix: "Betreiber"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Abwasserreinigungsanlage), prefix: "Betreiber"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.GenossenschaftKorporation), prefix: "Betreiber"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Gemeinde), joinedTableAlias: "Eigentuemer"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Kanton), joinedTableAlias: "Eigentuemer"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Amt), joinedTableAlias: "Eigentuemer"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Privat), joinedTableAlias: "Eigentuemer"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Abwasserverband), joinedTableAlias: "Eigentuemer"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.Abwasserreinigungsanlage), joinedTableAlias: "Eigentuemer"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, ConstructTableName(SchachtprotokollConstants.GenossenschaftKorporation), joinedTableAlias: "Eigentuemer"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Gemeinde), joinedTableAlias: "Betreiber"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Kanton), joinedTableAlias: "Betreiber"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Amt), joinedTableAlias: "Betreiber"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Privat), joinedTableAlias: "Betreiber"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Abwasserverband), joinedTableAlias: "Betreiber"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.Abwasserreinigungsanlage), joinedTableAlias: "Betreiber"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, ConstructTableName(SchachtprotokollConstants.GenossenschaftKorporation), joinedTableAlias: "Betreiber"),
                 });
             }
-            else if (ModelVersion == InterlisModelVersion.Version2)
+            else if (ModelVersion == InterlisModelVersion.AVT)
             {
                 joins.AddRange(new List<Join>
                 {
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, SchachtprotokollConstants.TableOrganisationAbw, prefix: "Eigentuemer"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, SchachtprotokollConstants.TableOrganisationAbw, prefix: "Betreiber"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.DatenherrRef, SchachtprotokollConstants.TableOrganisationAbw, prefix: "Datenherr"),
-                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.DatenlieferantRef, SchachtprotokollConstants.TableOrganisationAbw, prefix: "Datenlieferant")
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.EigentuemerRef, SchachtprotokollConstants.TableOrganisationAbw, joinedTableAlias: "Eigentuemer"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.BetreiberRef, SchachtprotokollConstants.TableOrganisationAbw, joinedTableAlias: "Betreiber"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.DatenherrRef, SchachtprotokollConstants.TableOrganisationAbw, joinedTableAlias: "Datenherr"),
+                    new LeftJoinForeignTable(GetSchemaForName(schemas, SchachtprotokollConstants.Spezialbauwerk), SchachtprotokollConstants.DatenlieferantRef, SchachtprotokollConstants.TableOrganisationAbw, joinedTableAlias: "Datenlieferant")
 
                 });
             }

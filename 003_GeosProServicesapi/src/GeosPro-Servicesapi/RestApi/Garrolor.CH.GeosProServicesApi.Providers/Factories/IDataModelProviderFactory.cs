@@ -1,4 +1,3 @@
-using Garrolor.CH.GeosProServicesApi.Persistence.Data;
 
 namespace Garrolor.CH.GeosProServicesApi.Providers.Factories
 {

@@ -4,6 +4,6 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Settings
 {
     public interface ISubtableSettingsProvider
     {
-        IList<(string, bool)> GetSubtableInfos(string topic, string table);
+        IList<(string Nodename, bool IsActive)> GetSubtableInfos(string topic, string table);
     }
 }

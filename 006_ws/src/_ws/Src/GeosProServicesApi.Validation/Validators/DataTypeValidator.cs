@@ -29,10 +29,10 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators
                         
                     
                     var componentTypeDoesNotMatchDataModelType = new ValidationResult(
-                        error: ValidationError.MismatchBetweenProvidedTypeAndDataModelType, 
+                        error: ValidationError.DataType, 
                         fieldObject: fieldObject,
-                        tableName: friendlyTableName,
-                        messageParameters: new List<object> { fieldObject.Type?.Name });
+                        friendlyTableName: friendlyTableName,
+                        expected: new List<object> { fieldObject.Type?.Name });
                     
                     validationResults.Add(componentTypeDoesNotMatchDataModelType);
                 };

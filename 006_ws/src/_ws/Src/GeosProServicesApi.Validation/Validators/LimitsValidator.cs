@@ -51,7 +51,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators
                 if (valueIsValid) continue;
                 
                 var limits = new List<object>{ min, max };
-                var valueNotInLimits = new ValidationResult(ValidationError.ValueOutOfLimits, fieldObject, friendlyTableName, limits);
+                var valueNotInLimits = new ValidationResult(ValidationError.Limits, fieldObject, friendlyTableName, limits);
                 results.Add(valueNotInLimits);
             }
 

@@ -13,7 +13,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators
             {
                 return new List<ValidationResult>
                 {
-                    new ValidationResult(ValidationError.MissingField, null, null, null)
+                    new ValidationResult(ValidationError.Null, null, null, null)
                 };
             }
             return base.Validate(viewObject);
@@ -24,7 +24,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators
             {
                 return new List<ValidationResult>
                 {
-                    new ValidationResult(ValidationError.MissingField, null, friendlyTableName, null)
+                    new ValidationResult(ValidationError.Null, null, friendlyTableName, null)
                 };
             }
             return new List<ValidationResult>();

@@ -44,10 +44,10 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators
                     if (fieldValueIsPresent) continue;
                     
                     var requiredFieldIsMissing = new ValidationResult(
-                        error: ValidationError.MissingMandatoryField,
+                        error: ValidationError.Required,
                            fieldObject: fieldObject,
-                        tableName: friendlyTableName,
-                        messageParameters: null);
+                        friendlyTableName: friendlyTableName,
+                        expected: null);
 
                     validationResults.Add(requiredFieldIsMissing);
                 }

@@ -59,7 +59,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                 if (!double.TryParse(slices[0], out var xVerified) || !double.TryParse(slices[1], out var yVerified))
                 {
                     validationResults.Add(new ValidationResult(
-                                    ValidationError.ValueIsInvalid,
+                                    ValidationError.EPointConstraint,
                                     fieldObject,
                                     friendlyTableName,
                                     new List<object> {"Point invalid coordinates", value}
@@ -70,7 +70,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                 if (xVerified < fieldObject.EPoint.Xmin || xVerified > fieldObject.EPoint.Xmax)
                 {
                     validationResults.Add(new ValidationResult(
-                        ValidationError.ValueIsInvalid,
+                        ValidationError.EPointConstraint,
                         fieldObject,
                         friendlyTableName,
                         new List<object> {"X coordinate is out of range", value}
@@ -80,7 +80,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                 if (yVerified < fieldObject.EPoint.Ymin || yVerified > fieldObject.EPoint.Ymax)
                 {
                     validationResults.Add(new ValidationResult(
-                        ValidationError.ValueIsInvalid,
+                        ValidationError.EPointConstraint,
                         fieldObject,
                         friendlyTableName,
                         new List<object> {"Y coordinate is out of range", value}

@@ -50,7 +50,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                     if (ForbiddenElementsForPoint(value))
                     {
                         var geometryHasForbiddenElements = new ValidationResult(
-                            ValidationError.MismatchBetweenProvidedGeometryAndLayerGeometry,
+                            ValidationError.GeometryType,
                             fieldObject,
                             friendlyTableName,
                             new List<object> {"Point has forbidden elements", value});
@@ -65,7 +65,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                     {
                         if (!ForbiddenElementsForLineString(value)) continue;
                         var geometryHasForbiddenElements = new ValidationResult(
-                            ValidationError.MismatchBetweenProvidedGeometryAndLayerGeometry,
+                            ValidationError.GeometryType,
                             fieldObject,
                             friendlyTableName,
                             new List<object> {"LineString has forbidden elements", value});
@@ -78,7 +78,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                     {
                         if (!ForbiddenElementsForPolygon(value)) continue;
                         var geometryHasForbiddenElements = new ValidationResult(
-                            ValidationError.MismatchBetweenProvidedGeometryAndLayerGeometry,
+                            ValidationError.GeometryType,
                             fieldObject,
                             friendlyTableName,
                             new List<object> {"Polygon has forbidden elements", value});
@@ -88,7 +88,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                 }
 
                 var unknownGeometryTypeValidationResult = new ValidationResult(
-                    ValidationError.MismatchBetweenProvidedGeometryAndLayerGeometry,
+                    ValidationError.GeometryType,
                     fieldObject,
                     friendlyTableName,
                     new List<object> {"Unknown geometry type", value});

@@ -51,7 +51,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                 if (!_geometryValidationProvider.IsValidGeometry(value, 2056))
                 {
                     var geometryIsNotValid = new ValidationResult(
-                        ValidationError.InvalidGeometryType,
+                        ValidationError.WktIsInvalid,
                         fieldObject,
                         friendlyTableName,
                         new List<object> { "Wkt geometry is not valid", value });

@@ -1,0 +1,19 @@
+using Garrolor.CH.GeosProServicesApi.Persistence.Configuration.Providers;
+using Garrolor.CH.GeosProServicesApi.Providers.Dialog;
+using Garrolor.CH.Utils.Sql.SqlKata;
+using Garrolor.CH.Utils.Sql.SqlKata.Factories;
+
+namespace Garrolor.CH.GeosProServicesApi.Providers.Factories.Dialog
+{
+    public class IdProviderFactory : IIdProviderFactory
+    {
+        private readonly IQueryFactoryFactory _queryFactoryFactory = new QueryFactoryFactory();
+
+        public IIdProvider CreateProvider(string databaseAlias)
+        {
+            var databaseConfiguration = DatabaseConfigurationProvider.Get(databaseAlias);
+            IQueryFactory queryFactory = _queryFactoryFactory.CreateQueryFactory(databaseConfiguration.ProviderInvariantName, databaseConfiguration.ConnectionString);
+            return new IdProvider(queryFactory);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Garrolor.CH.GeosProServicesApi.Persistence.Configuration.Services
+{
+	public enum ServiceType
+	{
+		GeosProDialogRest,
+		Map,
+		Report
+	}
+}
