@@ -132,9 +132,9 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
 			}
 
 			IList<string> filteredAndUnsortedIds = filteredUnsortedIds.ToImmutableList();
-			if (!string.IsNullOrEmpty(args.SortColumn))
+			if (!string.IsNullOrEmpty(args.SortColumn) && (!hasFilter || filteredUnsortedIds.Any()))
 			{
-				filteredAndUnsortedIds = _sortDataService.SortValuesBySortColumn(databaseConfiguration, schema, args, filteredUnsortedIds, visibleColumnsService);
+				filteredAndUnsortedIds = _sortDataService.SortValuesBySortColumn(databaseConfiguration, schema, args, hasFilter ? filteredUnsortedIds : unfilteredAndUnsortedIds, visibleColumnsService);
 			}
 			else if (!hasFilter)
 			{

@@ -51,6 +51,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                 var slices = value
                     .ToUpper()
                     .Replace("POINT", string.Empty)
+                    .Replace("Z", string.Empty)
                     .Replace("(", string.Empty)
                     .Replace(")", string.Empty)
                     .Trim()
