@@ -12,3 +12,4 @@ CREATE DATABASE geosconnect OWNER geos;
 SQL
 su postgres -c "psql -v ON_ERROR_STOP=1 -q -d geosconnect -c 'CREATE EXTENSION postgis'"
 PGPASSWORD=geos psql -v ON_ERROR_STOP=1 -q -h localhost -U geos -d geosconnect -f "$here/geosconnect.sql"
+PGPASSWORD=geos psql -v ON_ERROR_STOP=1 -q -h localhost -U geos -d geosconnect -f "$here/reports.sql"

@@ -75,7 +75,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
                     .Select(
                         (record) => new Eigentuemer
                         {
-                            Nummer = record.EigentuemerBerechtigtNummer ?? record.eigentuemerBerechtigtnummer,
+                            Nummer = record.EigentuemerBerechtigtNummer ?? record.eigentuemerberechtigtnummer,
                             Adresse = new Adresse
                             {
                                 Anschrift = string.Format("Eigentümer von Grundstück {0}", record.GrundstueckBerechtigtNummer ?? record.grundstueckberechtigtnummer)

@@ -167,11 +167,11 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
         }
 
         /// <summary>
-        ///     The coordinates of a point given as WKT, e.g. POINT (2600000 1200000).
+        ///     The coordinates of a point given as WKT, e.g. POINT (2600000 1200000) or POINT Z (2600000 1200000 0).
         /// </summary>
         private static Punkt ToPunkt(object value)
         {
-            var coordinates = value?.ToString().ToUpperInvariant().Replace("POINT", string.Empty).Replace("(", string.Empty).Replace(")", string.Empty)
+            var coordinates = value?.ToString().ToUpperInvariant().Replace("POINT", string.Empty).Replace("Z", string.Empty).Replace("(", string.Empty).Replace(")", string.Empty)
                 .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (coordinates == null || coordinates.Length < 2
                 || !double.TryParse(coordinates[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)

@@ -80,7 +80,19 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Report
             var columnPrefix = TableNameUtilsCommon.DeconstructTableName(tableAlias);
             foreach (var column in table.ColumnList)
             {
-                query.Select($"{tableAlias}.{column.Name} as {_tableNameUtils.MakeDatabaseConform(columnPrefix + column.Name)}");
+                var columnAlias = _tableNameUtils.MakeDatabaseConform(columnPrefix + column.Name);
+                if (column.Type == GeosProConstants.PointType)
+                {
+                    // an ePoint keeps its point in the geometry column {column}_SPA, read as WKT (see DialogDataProvider)
+                    var pointColumn = $"[{tableAlias}].[{column.Name}{_geosProConstants.SpaPostfix}]";
+                    query.SelectRaw(_databaseType == DatabaseType.SqlServer
+                        ? $"{pointColumn}.STAsText() AS [{columnAlias}]"
+                        : $"ST_AsText({pointColumn}) AS [{columnAlias}]");
+                }
+                else
+                {
+                    query.Select($"{tableAlias}.{column.Name} as {columnAlias}");
+                }
             }
         }
     }
