@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Garrolor.CH.GeosProServicesApi.Domain.Constants;
 using Garrolor.CH.GeosProServicesApi.Domain.Dto.Dialog;
@@ -132,11 +133,27 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 		[InlineData("POINT(2400000 1200000)", "X coordinate is out of range")]
 		[InlineData("POINT(2600000 1400000)", "Y coordinate is out of range")]
 		[InlineData("POINT(x y)", "Point invalid coordinates")]
+		[InlineData("POINT(2600000)", "Point invalid coordinates")]
 		public void PointMustLieWithinTheModelCoordinates(string wkt, string expected)
 		{
 			var results = new EPointValidator(RulesSample.Provider).Validate(Row(("lage", wkt)));
 
 			Assert.Equal(new[] { expected }, results.Select(result => (string)result.Expected[0]));
+		}
+
+		[Fact]
+		public void PointDecimalsAreReadTheSameUnderAnyCulture()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Empty(new EPointValidator(RulesSample.Provider).Validate(Row(("lage", "POINT(2600000.5 1200000.5)"))));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

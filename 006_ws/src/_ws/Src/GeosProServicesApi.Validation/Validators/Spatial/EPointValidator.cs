@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Garrolor.CH.GeosProServicesApi.Domain.Dto.Dialog;
 using Garrolor.CH.GeosProServicesApi.Domain.Dto.Validation;
@@ -57,7 +58,9 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial
                     .Trim()
                     .Split(' ');
                  
-                if (!double.TryParse(slices[0], out var xVerified) || !double.TryParse(slices[1], out var yVerified))
+                if (slices.Length < 2 ||
+                    !double.TryParse(slices[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var xVerified) ||
+                    !double.TryParse(slices[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var yVerified))
                 {
                     validationResults.Add(new ValidationResult(
                                     ValidationError.EPointConstraint,
