@@ -145,6 +145,18 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 			Assert.Contains("dlg_einzugsgebiet.nutzungsartref", error.Message);
 		}
 
+		[Fact]
+		public void ModelExportThatIsNoExportXmlGivesAnErrorResult()
+		{
+			var path = Path.GetTempFileName();
+			File.WriteAllText(path, "<GEOSProExportSvcData><Workspace>");
+
+			var schema = new DataModelProvider(path).GetSchema("dlg_einzugsgebiet");
+
+			Assert.False(schema.Success);
+			Assert.Contains("Failed to load Interlis model export", schema.ToPrettyString());
+		}
+
 		private static IList<Lookup> Lookups(GrivisGraphNode root, params (string key, string value)[] settings)
 		{
 			return new LookupService(RulesSample.Settings(settings), ColumnSuffixesService.GetColumnSuffixesInRelationalHierarchy(root)).GetLookups(root);

@@ -4,6 +4,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Deserializers.InterlisModel
     using Garrolor.CH.GeosProServicesApi.Domain.Models.ExportSchema;
     using Garrolor.CH.Utils.Result;
     using log4net;
+    using System;
     using System.IO;
     using System.Reflection;
     using System.Xml;
@@ -61,10 +62,10 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Deserializers.InterlisModel
                     }
                 }
             }
-            catch (IOException ioException)
+            catch (Exception exception)
             {
-                Log.Error(ioException);
-                string message = $"Failed to load Interlis model export from XML file '{_path}' due to an error: {ioException}";
+                Log.Error(exception);
+                string message = $"Failed to load Interlis model export from XML file '{_path}' due to an error: {exception}";
                 return Result<InterlisModelExportSchema>.FromError(message);
             }
 
