@@ -26,7 +26,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
         /// <param name="idColumn">The id column name.</param>
         /// <param name="visibleColumns">The columns to filter on.</param>
         /// <param name="filterText">The filter text.</param>
-        /// <param name="selectedIds">A list of ids that should always be returned.</param>
+        /// <param name="selectedIds">The ids to search among; all ids of the table if empty.</param>
         /// <param name="lookups">The dictionary of lookups for the columns.</param>
         /// <exception cref="ArgumentNullException"></exception>
         /// <returns>A list of record ids from a table.</returns>
