@@ -56,13 +56,13 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 		}
 
 		[Fact]
-		public void MapConfigHoldsTheRowsGeoJsonTheBoundingBoxAndTheStyle()
+		public void MapConfigHoldsTheRowsGeoJsonTheBoundingBoxAndTheStyleUntilTheRenderPageHasReadIt()
 		{
 			Assert.Equal(HttpStatusCode.OK, PostMap($"{{'databaseAlias': 'geosconnect', 'tableName': 'dlg_einzugsgebiet', 'idColumn': 'gid', 'ids': '{Mattenhof},{Weissenbuehl}', 'width': 400, 'height': 300}}").StatusCode);
 			var renderUrl = new Uri(_host.Client.GetStringAsync(ServiceHost.StubServersUrl + "last").Result);
 			var configGuid = HttpUtility.ParseQueryString(renderUrl.Query)["configGuid"];
 
-			var config = JObject.Parse(_host.Client.GetStringAsync("api/Map/config/" + configGuid).Result);
+			var config = JObject.Parse(_host.Client.GetStringAsync(ServiceHost.StubServersUrl + "lastconfig").Result);
 
 			var geometries = config["geometry"].Select(json => JObject.Parse((string)json)).ToList();
 			Assert.Equal(2, geometries.Count);
@@ -71,7 +71,7 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 			Assert.Equal("2600000,1199965,2600160,1200085", (string)config["boundingBox"]);
 			Assert.True((bool)config["style"]["isDefault"]);
 			Assert.Equal("#ff0000", (string)config["style"]["fillColor"]);
-			Assert.Equal(HttpStatusCode.Gone, _host.Client.GetAsync("api/Map/config/" + Guid.NewGuid()).Result.StatusCode);
+			Assert.Equal(HttpStatusCode.Gone, _host.Client.GetAsync("api/Map/config/" + configGuid).Result.StatusCode);
 		}
 
 		[Fact]

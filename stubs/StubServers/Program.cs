@@ -4,7 +4,7 @@
 //   app's render page (.../render?configGuid=...): the geometries of that map config drawn in its style, at its size,
 //   transparent elsewhere;
 // - a WMS server, GET /wms?request=GetMap&width=...&height=...: a PNG of that size in one plain colour;
-// - GET /last: the url the PDF/render service was last asked for.
+// - GET /last: the url the PDF/render service was last asked for; GET /lastconfig: the map config it last rendered.
 // The app's pages come from the service whose URL is the first argument (default http://localhost:9081/): the render
 // page's map config from its api/Map/config/{guid}, any other page by the url's path and query.
 using System;
@@ -31,6 +31,7 @@ namespace Garrolor.CH.GeosProServicesApi.StubServers
 		private static readonly HttpClient Client = new HttpClient();
 		private static Uri _service;
 		private static string _last = "";
+		private static string _lastConfig = "";
 
 		public static void Main(string[] args)
 		{
@@ -75,6 +76,9 @@ namespace Garrolor.CH.GeosProServicesApi.StubServers
 					case "/last":
 						Answer(context, "text/plain", Encoding.UTF8.GetBytes(_last));
 						break;
+					case "/lastconfig":
+						Answer(context, "application/json", Encoding.UTF8.GetBytes(_lastConfig));
+						break;
 					default:
 						context.Response.StatusCode = 404;
 						break;
@@ -91,7 +95,7 @@ namespace Garrolor.CH.GeosProServicesApi.StubServers
 		/// <summary>The render page: the map config's GeoJSON geometries within its bounding box (minX,minY,maxX,maxY).</summary>
 		private static byte[] Render(string configGuid)
 		{
-			var config = JObject.Parse(Client.GetStringAsync(new Uri(_service, "api/Map/config/" + configGuid)).Result);
+			var config = JObject.Parse(_lastConfig = Client.GetStringAsync(new Uri(_service, "api/Map/config/" + configGuid)).Result);
 			var box = config.Value<string>("boundingBox").Split(',').Select(value => double.Parse(value, CultureInfo.InvariantCulture)).ToArray();
 			int width = config.Value<int>("width"), height = config.Value<int>("height");
 			var style = config["style"];

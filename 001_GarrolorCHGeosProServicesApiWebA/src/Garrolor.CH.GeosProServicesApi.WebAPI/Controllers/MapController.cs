@@ -273,6 +273,11 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
                 Log.Error("Print PDF error: " + ex.GetFullMessage(), ex);
                 throw;
             }
+            finally
+            {
+                // the render page has read its map config
+                MapConfigCache.TryRemove(configGuid, out _);
+            }
         }
 
         /// <summary>

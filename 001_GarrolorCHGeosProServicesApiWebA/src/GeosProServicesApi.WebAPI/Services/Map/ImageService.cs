@@ -28,26 +28,24 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services.Map
 					{
 						if (mergedImage == null)
 						{
-							using (var firstLayerContentStream = new MemoryStream(content))
-							{
-								mergedImage = Image.FromStream(firstLayerContentStream);
-							}
+							// the image reads its stream for as long as it lives: the stream is left open
+							mergedImage = Image.FromStream(new MemoryStream(content));
 						}
 						else
 						{
-							Image otherLayerContentImage;
 							using (var otherLayerContentStream = new MemoryStream(content))
+							using (var otherLayerContentImage = Image.FromStream(otherLayerContentStream))
+							using (var layerGraphics = Graphics.FromImage(mergedImage))
 							{
-								otherLayerContentImage = Image.FromStream(otherLayerContentStream);
+								layerGraphics.DrawImage(otherLayerContentImage, new Point(0, 0));
 							}
-							Graphics layerGraphics = Graphics.FromImage(mergedImage);
-							layerGraphics.DrawImage(otherLayerContentImage, new Point(0, 0));
 						}
 					}
 					catch (Exception ex)
 					{
 						string name = System.Text.Encoding.UTF8.GetString(content);
 						Log.Error("WMS request error: " + name, ex);
+						mergedImage?.Dispose();
 						return Result<byte[]>.FromError("WMS request error");
 					}
 				}
@@ -59,6 +57,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services.Map
 			}
 			else
 			{
+				using (mergedImage)
 				using (var mergedImageStream = new MemoryStream())
 				{
 					mergedImage.Save(mergedImageStream, imageFormat);
