@@ -31,12 +31,12 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 			return Assert.IsType<OkNegotiatedContentResult<T>>(result).Content;
 		}
 
-		private ViewObjectGroup GetDialog(string table, string ids, string filterText = null, string sortColumn = null, int? pageSize = null, int? currentPage = null)
+		private ViewObjectGroup GetDialog(string table, string ids, string filterText = null, string sortColumn = null, int? pageSize = null, int? currentPage = null, string sortTable = null)
 		{
 			return Content<ViewObjectGroup>(_controller.GetDialog(new DialogRequestArguments
 			{
 				DatabaseAlias = Alias, TableName = table, IdColumn = "gid", Ids = ids, FilterText = filterText,
-				SortTable = table, SortColumn = sortColumn, SortDirection = "desc", PageSize = pageSize, CurrentPage = currentPage
+				SortTable = sortTable ?? table, SortColumn = sortColumn, SortDirection = "desc", PageSize = pageSize, CurrentPage = currentPage
 			}));
 		}
 
@@ -79,6 +79,18 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 			Assert.Equal(3, firstPage.TotalLength);
 			Assert.Equal(new[] { Mattenhof, Weissenbuehl }, firstPage.ViewObjects.Select(viewObject => viewObject.Id));
 			Assert.Equal(new[] { Wabern }, secondPage.ViewObjects.Select(viewObject => viewObject.Id));
+		}
+
+		[Fact]
+		public void SortByAReferencedTableKeepsEveryRowThroughEachRelationAndEmptyLinks()
+		{
+			// a Haltung references two Haltungspunkte (von, nach); one Kontrolle has no Einzugsgebiet
+			var haltungen = GetDialog("_sie_haltung", null, sortColumn: "bezeichnung", sortTable: "_sie_haltungspunkt");
+			var kontrollen = GetDialog("dlg_kontrolle", null, sortColumn: "bezeichnung", sortTable: "dlg_einzugsgebiet");
+
+			Assert.Equal(new[] { "cb000000-0000-4000-8000-000000000102", "cb000000-0000-4000-8000-000000000101", "cb000000-0000-4000-8000-000000000100" }, haltungen.ViewObjects.Select(viewObject => viewObject.Id));
+			Assert.Equal(new[] { "44444444-0000-4000-8000-000000000003", "44444444-0000-4000-8000-000000000001", "44444444-0000-4000-8000-000000000002", "44444444-0000-4000-8000-000000000004" },
+				kontrollen.ViewObjects.Select(viewObject => viewObject.Id));
 		}
 
 		[Fact]

@@ -10,6 +10,7 @@ using Garrolor.CH.GeosProServicesApi.Domain.Models.Data;
 using Garrolor.CH.GeosProServicesApi.Domain.Services;
 using Garrolor.CH.GeosProServicesApi.Persistence.Configuration;
 using Garrolor.CH.GeosProServicesApi.WebAPI.Models;
+using Garrolor.CH.Utils.Extensions;
 
 namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
 {
@@ -130,7 +131,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
                     var mappedIds = idProvider.GetColumnByIdFilteredById(currentTable.TableName, foreignKeyColumn, currentTable.IdColumn, currentTable.ForeignKeyValues).ToList();
                     foreach (var mappedId in mappedIds)
                     {
-                        sortedList.Add(mappedId.Key, refSortedList[mappedId.Value.ToString()]);
+                        sortedList[mappedId.Key] = refSortedList.GetValueOrDefault(mappedId.Value.ToString());
                     }
                 }
             }
@@ -139,7 +140,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
                 foreach (var foreignKeyFilterValue in currentTable.ForeignKeyColumns)
                 {
                     var mappedIds = idProvider.GetColumnByIdFilteredByValue(currentTable.ParentTableName, currentTable.IdColumn, foreignKeyFilterValue, currentTable.ForeignKeyValues).ToList();
-                    var mappedIdsDict = mappedIds.ToDictionary(pair => pair.Key, pair => refSortedList[pair.Value.ToString()]);
+                    var mappedIdsDict = mappedIds.ToDictionary(pair => pair.Key, pair => refSortedList.GetValueOrDefault(pair.Value.ToString()));
                     tableModel[currentTable.ParentTableName].ForeignTableIds.AddRange(sortedList.Keys);
                     GetRootIdsForSortedForeignTables(currentTable.ParentTableName, tableModel, idProvider, mappedIdsDict, sortedList);
                 }
