@@ -1,4 +1,4 @@
--- Sample database geosconnect (data/databases.json) for the dialog jobs, on PostgreSQL with PostGIS.
+-- Sample database geosconnect (data/databases.json) for the dialog endpoints, on PostgreSQL with PostGIS.
 -- Run by data/setup-db.sh as the owner geos. Its model export is data/geosconnect.xml (topic GPID 10 "Dialog").
 -- Names are lower case (TableNameUtilsPostGIS); only the G5 settings key column keeps "Key_0" (G5SettingsConstants).
 -- Geometries are 3D in LV95 (SRID 2056): the dialog writes ST_Force3D(ST_GeometryFromText(wkt), 0), which the
@@ -168,7 +168,10 @@ INSERT INTO g5_settings (tablename, "Key_0", valuex, sbenutzer) VALUES
 	('GGTAB:1:2:10:Kontrolle:10:Einzugsgebiet->Dialog:Kontrolle<-', 'Label-befund', 'Befund', 'geosadmin'),
 	('GGTAB:1:2:10:Kontrolle:10:Einzugsgebiet->Dialog:Kontrolle<-', 'GPS-ColNum-befund', '4', 'geosadmin'),
 	('GGTAB:1:2:10:Kontrolle:10:Einzugsgebiet->Dialog:Kontrolle<-', 'Sequence0', '1-2-3-4', 'geosadmin'),
-	('GGTAB:1:2:10:Kontrolle:10:Einzugsgebiet->Dialog:Kontrolle<-', 'Ansicht', 'Liste', 'geosadmin');
+	('GGTAB:1:2:10:Kontrolle:10:Einzugsgebiet->Dialog:Kontrolle<-', 'Ansicht', 'Liste', 'geosadmin'),
+	-- Dialog of Kontrolle on its own: its Befund and the Bezeichnung of its Einzugsgebiet (suffix _1)
+	('GGTAB:1:2:10:Kontrolle', 'Visible-befund', 'True', 'geosadmin'),
+	('GGTAB:1:2:10:Kontrolle', 'Visible-bezeichnung_1', 'True', 'geosadmin');
 
 -- Defaults of every dialog, for all users: the STANDARDOID prefix and OID service that an insert into a table with
 -- an Interlis 2 STANDARDOID key asks (this model's keys are UUIDOIDs: their inserts make GUIDs and need no service).

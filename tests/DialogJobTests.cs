@@ -66,6 +66,8 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 			Assert.Equal(new[] { Mattenhof, Wabern }, GetDialog("dlg_einzugsgebiet", null, "wohn").ViewObjects.Select(viewObject => viewObject.Id).OrderBy(id => id));
 			Assert.Equal(new[] { Wabern, Liebefeld }, GetDialog("dlg_einzugsgebiet", null, "köniz").ViewObjects.Select(viewObject => viewObject.Id).OrderBy(id => id));
 			Assert.Empty(GetDialog("dlg_einzugsgebiet", null, "zzz", "einwohner").ViewObjects);
+			// a Kontrolle without an Einzugsgebiet has no parent row to match
+			Assert.Equal(new[] { "44444444-0000-4000-8000-000000000001", "44444444-0000-4000-8000-000000000002" }, GetDialog("dlg_kontrolle", null, "mattenhof").ViewObjects.Select(viewObject => viewObject.Id).OrderBy(id => id));
 		}
 
 		[Fact]

@@ -78,6 +78,8 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
 						var targetTable = targetNode.Table;
 
 						var candidateIds = idProvider.GetColumnFilteredByIdsIfAny(currentTable.TableName, foreignKeyColumnName, targetTable.PrimaryKey.Name, currentSelectedIdsInTable).ToList();
+						if (!candidateIds.Any())
+							continue;
 
 						if (visited.TryGetValue(targetTable.TableName, out var selectedIdsInTargetTable))
 						{
