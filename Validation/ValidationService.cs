@@ -15,9 +15,9 @@ namespace Garrolor.CH.GeosProServicesApi.Validation
             _validators = validators;
         }
 
-        public IList<Domain.Dto.Validation.ValidationResult> Validate(ViewObject viewObject)
+        public IList<ValidationResult> Validate(ViewObject viewObject)
         {
-            var results = new List<Domain.Dto.Validation.ValidationResult>();
+            var results = new List<ValidationResult>();
             
             foreach (var validator in _validators)
             {

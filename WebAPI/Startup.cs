@@ -96,9 +96,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI
 			SetUpReportBindings(kernel);
 			SetUpMapBindings(kernel);
 
-			var resolver = new NinjectDependencyResolver(kernel);
-
-			return resolver;
+			return new NinjectDependencyResolver(kernel);
 		}
 
 		private static void SetUpCommonBindings(IBindingRoot kernel)

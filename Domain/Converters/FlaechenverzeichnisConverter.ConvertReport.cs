@@ -31,7 +31,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
             //Den ersten Grundstueck-Datensatz holen
             var grundstueckRecord = queryResult[0];
             //Den Anteile-Datensatz holen
-            var anteilRecord = ((IEnumerable<dynamic>) queryResult).FirstOrDefault(
+            var anteilRecord = queryResult.FirstOrDefault(
                                    (record) => (record.AnteileEigentuemerRef ?? record.anteileeigentuemerref) == null && (record.AnteileBerechtigtGSRef ?? record.anteileberechtigtgsref) == null) ??
                                grundstueckRecord;
             //Den ReportFlaechenverzeichnis erstellen
@@ -84,27 +84,26 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
                         })).
                 ToList();
 
-            report.Bodenbedeckungen = ((IEnumerable<dynamic>)queryResult).GroupBy((record) => ((object)record.KulturartenID ?? record.kulturartenid)).Select((group) =>
+            report.Bodenbedeckungen = queryResult.GroupBy((record) => (record.KulturartenID ?? record.kulturartenid)).Select((group) =>
             {
                 var record = group.First();
-                var result = new Bodenbedeckung {
+                return new Bodenbedeckung {
                     Art = SchemaUtils.ResolveEnum(kulturartenSchema, _flaechenverzeichnisConstants.Art, record.KulturartenArt ?? record.kulturartenart)?.Name,
                     Nummer = record.GebaeudenummerNummer ?? record.gebaeudenummernummer,
                     Flaeche = record.KulturartenFlaechenmass ?? record.kulturartenflaechenmass,
                     Objektname = record.ObjektnameName ?? record.objektnamename
                 };
-                return result;
             }).ToList();
 
             report.MutationsNr = grundstueckRecord.MutationMutationsnummer ?? grundstueckRecord.mutationmutationsnummer;
 
-            report.Gebaeude = ((IEnumerable<dynamic>)queryResult).Where(
+            report.Gebaeude = queryResult.Where(
                 (record) => (record.GebaeudenummerNummer ?? record.gebaeudenummernummer) != null).GroupBy(
                 (record) => (record.GebaeudenummerNummer ?? record.gebaeudenummernummer)).Select(
                 (group) =>
                 {
                     var record = group.First();
-                    var result = new Gebaeude
+                    return new Gebaeude
                     {
                         Nummer = record.GebaeudenummerNummer ?? record.gebaeudenummernummer,
                         EGID = record.GebaeudenummerGWR_EGID ?? record.gebaeudenummergwr_egid,
@@ -114,39 +113,36 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
                         },
                         Flaeche = record.KulturartenFlaechenmass ?? record.kulturartenflaechenmass
                     };
-                    return result;
                 }).ToList();
 
-            report.Anmerkungen = ((IEnumerable<dynamic>)queryResult).Where(
+            report.Anmerkungen = queryResult.Where(
                 (record) => (record.AnmerkungID ?? record.anmerkungid) != null).GroupBy(
                 (record) => (record.AnmerkungID ?? record.anmerkungid)).Select(
                 (group) => {
                     var record = group.First();
-                    var result = new Anmerkung {
+                    return new Anmerkung {
                         Art = SchemaUtils.ResolveEnum(anmerkungSchema, _flaechenverzeichnisConstants.Art, record.AnmerkungArt ?? record.anmerkungart)?.Name,
                         Bemerkung = record.AnmerkungBemerkung ?? record.anmerkungbemerkung
                     };
-                    return result;
                 }).ToList();
 
             //Die Bemerkungen holen
-            report.BemerkungsBeschriebe = ((IEnumerable<dynamic>) queryResult).Where(
+            report.BemerkungsBeschriebe = queryResult.Where(
                 (record) => (record.BemerkungenID ?? record.bemerkungenid) != null).GroupBy(
                 (record) => (record.BemerkungenID ?? record.bemerkungenid)).Select(
                     (group) => (group.First().BemerkungenBeschrieb ?? group.First().bemerkungenbeschrieb) as string).ToList();
 
             //Die Einzelobjekte holen
-            report.Einzelobjekte = ((IEnumerable<dynamic>)queryResult).Where(
+            report.Einzelobjekte = queryResult.Where(
                 (record) => (record.EinzelobjektID ?? record.einzelobjektid) != null).GroupBy(
                 (record) => (record.EinzelobjektID ?? record.einzelobjektid)).Select(
                 (group) => {
                     var record = group.First();
-                    var result = new Einzelobjekt {
+                    return new Einzelobjekt {
                         Nummer = record.ObjektnummerNummer ?? record.objektnummernummer,
                         Name = record.EOObjektnameName ?? record.eoobjektnamename,
                         Art = SchemaUtils.ResolveEnum(einzelobjektSchema, _flaechenverzeichnisConstants.Art, record.EinzelobjektArt ?? record.einzelobjektart)?.Name
                     };
-                    return result;
                 }).ToList();
 
             report.Erstelldatum = DateTime.Now;

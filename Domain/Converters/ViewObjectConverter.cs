@@ -98,10 +98,9 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
                 }
                 var edgeFromParent = graph.IncomingEdges.Single();
 
-                var fieldGroup = CreateFieldGroupInternal(edgeFromParent, columnSuffixesByRelation[edgeFromParent], id, record, lookupRecords,
+                return CreateFieldGroupInternal(edgeFromParent, columnSuffixesByRelation[edgeFromParent], id, record, lookupRecords,
                     _visibleColumnsService.GetVisibleColumns(edgeFromParent),
                     parentGroups[graph]);
-                return fieldGroup;
             }
         }
 
@@ -153,8 +152,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
             var displayColumn =
                 schema.ColumnList.FirstOrDefault(c => c.IsPrimaryKey)?.Name;
 
-            var fieldGroup = new FieldGroup(id, gid, displayColumn, schema.TableName, fieldObjects, parentGroups);
-            return fieldGroup;
+            return new FieldGroup(id, gid, displayColumn, schema.TableName, fieldObjects, parentGroups);
         }
 
         private static object GetValue(GrivisGraphEdge edge, ColumnSchema column, IDictionary<string, object> record)
@@ -195,7 +193,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
         private FieldObject CreateFieldObject(string tableName, ColumnSchema schema, int attributeSuffix, IDictionary<string, G5Setting> settings, object value, IDictionary<string, IEnumerable<LookupObject>> lookupRecords)
         {
             var name = schema.Name.GetFieldName(attributeSuffix);
-            var rowNumberSetting = settings.GetValueOrDefault(G5SettingsConstants.ColumnIndex);
+            var columnNumberSetting = settings.GetValueOrDefault(G5SettingsConstants.ColumnIndex);
             var labelSetting = settings.GetValueOrDefault(G5SettingsConstants.Label);
 
             var fieldObject = new FieldObject
@@ -210,7 +208,7 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
                 IsReadOnly = schema.IsReadonly,
                 IsRequired = schema.IsRequired,
                 Precision = schema.Precision,
-                SortIndex = rowNumberSetting != null && _sortIndexLookup.ContainsKey(rowNumberSetting.Value) ? (int?) _sortIndexLookup[rowNumberSetting.Value] : null,
+                SortIndex = columnNumberSetting != null && _sortIndexLookup.ContainsKey(columnNumberSetting.Value) ? (int?) _sortIndexLookup[columnNumberSetting.Value] : null,
                 EGeometry = GetEGeometry(schema.EGeometry),
                 EPoint = GetEPoint(schema.EPoint)
             };

@@ -56,8 +56,8 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Utils
 
         public static string Escape(string qualifiedColumn)
         {
-            string[] t = qualifiedColumn.Split('.');
-            return $"[{t[0]}].[{t[1]}]";
+            string[] parts = qualifiedColumn.Split('.');
+            return $"[{parts[0]}].[{parts[1]}]";
         }
 
         private static string GetAliasedTableName(TableSchema table, string tableAlias)

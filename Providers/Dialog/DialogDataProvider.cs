@@ -105,7 +105,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
                 foreach (var edge in node.OutgoingEdges)
                 {
                     removedEdges.Add(edge);
-                    if (edge.Target.IncomingEdges.All(edge => removedEdges.Contains(edge)))
+                    if (edge.Target.IncomingEdges.All(incomingEdge => removedEdges.Contains(incomingEdge)))
                     {
                         nodesWithoutIncomingEdges.Push(edge.Target);
                     }

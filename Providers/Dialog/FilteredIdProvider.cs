@@ -77,24 +77,24 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
                     .Where(nestedCondition =>
                     {
                         nestedCondition = otherColumns.Aggregate(nestedCondition,
-                            (current, column) => current.ForSqlServer(sqlQuery =>
-                                    sqlQuery.OrWhereLike(column.Name, $"%{filterText}%"))
+                            (current, column) => current.ForSqlServer(sqlServerQuery =>
+                                    sqlServerQuery.OrWhereLike(column.Name, $"%{filterText}%"))
                                 .ForPostgreSql(pgQuery =>
                                     pgQuery.OrWhereRaw(
                                         $"lower([{column.Name}]::varchar) like lower(?)", $"%{filterText}%")));
 
                         nestedCondition = matchingEnumValues.Aggregate(nestedCondition,
-                            (current, matchingEnum) => current.ForSqlServer(sqlQuery =>
-                                        sqlQuery.OrWhere(matchingEnum.Item1, matchingEnum.Item2))
-                                    .ForPostgreSql(pqQuery =>
-                                        pqQuery.OrWhereRaw(
+                            (current, matchingEnum) => current.ForSqlServer(sqlServerQuery =>
+                                        sqlServerQuery.OrWhere(matchingEnum.Item1, matchingEnum.Item2))
+                                    .ForPostgreSql(pgQuery =>
+                                        pgQuery.OrWhereRaw(
                                             $"lower([{matchingEnum.Item1}]::varchar) = ?", matchingEnum.Item2.ToString())));
 
                         nestedCondition = matchingLookupValues.Aggregate(nestedCondition,
-                            (current, matchingLookup) => current.ForSqlServer(sqlQuery =>
-                                        sqlQuery.OrWhere(matchingLookup.Item1, matchingLookup.Item2))
-                                    .ForPostgreSql(pqQuery =>
-                                        pqQuery.OrWhereRaw(
+                            (current, matchingLookup) => current.ForSqlServer(sqlServerQuery =>
+                                        sqlServerQuery.OrWhere(matchingLookup.Item1, matchingLookup.Item2))
+                                    .ForPostgreSql(pgQuery =>
+                                        pgQuery.OrWhereRaw(
                                             $"lower([{matchingLookup.Item1}]::varchar) = ?", matchingLookup.Item2)));
 
                         return nestedCondition;
@@ -105,10 +105,8 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
 
                 sqlQuery = query.CompileQueryForLog(_queryFactory);
 
-                var ids = query.Get().Cast<IDictionary<string, object>>()
+                return query.Get().Cast<IDictionary<string, object>>()
                     .Select(record => record[idColumn].ToString()).ToHashSet();
-
-                return ids;
             }
             catch (Exception exception)
             {
@@ -130,9 +128,9 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
             Dictionary<string, IEnumerable<LookupObject>> lookups, string filterText)
         {
             return lookups.SelectMany<KeyValuePair<string, IEnumerable<LookupObject>>, (string, string)>(column => column.Value
-                    .Where(enumValue =>
-                        enumValue.ValueString.IndexOf(filterText, StringComparison.OrdinalIgnoreCase) > -1)
-                    .Select(enumValue => (column.Key, enumValue.GID)))
+                    .Where(lookupObject =>
+                        lookupObject.ValueString.IndexOf(filterText, StringComparison.OrdinalIgnoreCase) > -1)
+                    .Select(lookupObject => (column.Key, lookupObject.GID)))
                 .ToList();
         }
     }

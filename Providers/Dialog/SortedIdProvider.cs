@@ -27,10 +27,8 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
                 if (ids.Any())
                     query = query.WhereIn(idColumn, ids);
 
-                var dictionary = query.Get().Cast<IDictionary<string, object>>()
-                    .ToDictionary(l => l[idColumn].ToString(), l => l[sortColumn]);
-
-                return dictionary;
+                return query.Get().Cast<IDictionary<string, object>>()
+                    .ToDictionary(record => record[idColumn].ToString(), record => record[sortColumn]);
             }
             catch (Exception exception)
             {

@@ -26,7 +26,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Map
         /// first the GeoJSON for the map config, then the WKT for the bounding box.
         /// SQL Server has no GeoJSON function: it gives the WKT twice.
         /// </summary>
-        public IList<(string Id, string Geometry)> GetGeometries(
+        public IList<(string GeoJson, string Wkt)> GetGeometries(
             string tableName,
             string geomColumn,
             string idColumn,

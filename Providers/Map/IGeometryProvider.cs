@@ -4,7 +4,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Map
 {
     public interface IGeometryProvider
     {
-        IList<(string Id, string Geometry)> GetGeometries(
+        IList<(string GeoJson, string Wkt)> GetGeometries(
             string tableName,
             string geomColumn,
             string idColumn,

@@ -67,12 +67,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Settings
                 .Get()
                 .Cast<IDictionary<string, object>>()
                 .ToList()
-                .Select(row =>
-                {
-                    var value = row[_g5SettingsConstants.ValueColumn];
-
-                    return value?.ToString();
-                })
+                .Select(row => row[_g5SettingsConstants.ValueColumn]?.ToString())
                 .All(IsNotFalse);
 
             Log.Debug($"permission {permission} for topic '{topic}', table '{table}', and user '{_databaseConfiguration.User}' {(result ? "granted" : "denied")}");

@@ -82,7 +82,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Settings
             return result;
         }
 
-        private bool GetHasButton(string key, string subTableName)
+        private bool GetHasButton(string key, string nodeName)
         {
             var result = _queryFactory.Query(_g5SettingsConstants.SettingsTable)
                 .Where(_g5SettingsConstants.TableNameColumn, key)
@@ -102,7 +102,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Settings
             string[] split = string.Join(string.Empty, result)
                 .Split(G5SettingsConstants.StringDelimiter, StringSplitOptions.None);
 
-            return split.Contains(subTableName);
+            return split.Contains(nodeName);
         }
 
         private bool GetIsActive(string tableNameValue)

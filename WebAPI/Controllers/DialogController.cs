@@ -329,7 +329,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
       dialogDataProvider.UpdateViewObject(viewObject);
       foreach (var subtable in viewObject.SubTables)
       {
-        subtable.ViewObjects.ForEach(obj => { dialogDataProvider.UpdateViewObject(obj); });
+        subtable.ViewObjects.ForEach(subViewObject => { dialogDataProvider.UpdateViewObject(subViewObject); });
       }
 
       return Ok(viewObject);
@@ -437,13 +437,13 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
           foreach (var subtable in viewObject.SubTables)
           {
             subtable.ForeignKey = gid;
-            foreach (var obj in subtable.ViewObjects)
+            foreach (var subViewObject in subtable.ViewObjects)
             {
-              var fieldGid = obj.FieldGroup.FieldObjects.Single(field => field.DbName == subtable.ForeignKeyColumn);
+              var fieldGid = subViewObject.FieldGroup.FieldObjects.Single(field => field.DbName == subtable.ForeignKeyColumn);
               fieldGid.Value = gid;
               var isFieldReadOnly = fieldGid.IsReadOnly;
               fieldGid.IsReadOnly = false;
-              dialogDataProvider.UpdateViewObject(obj);
+              dialogDataProvider.UpdateViewObject(subViewObject);
               fieldGid.IsReadOnly = isFieldReadOnly;
             }
           }

@@ -171,7 +171,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
             IList<string> ids = null;
             if (!string.IsNullOrEmpty(args.Ids)) ids = args.Ids.Split(',').ToList();
 
-            IList<(string geoJson, string geoPostGis)> geometries
+            IList<(string geoJson, string wkt)> geometries
                 = _geometryService.GetGeometries(databaseConfig, args.TableName, geomColumn, args.IdColumn, ids);
 
             if (!geometries.Any())
@@ -181,10 +181,10 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
                 return BadRequest(message);
             }
 
-            var geoPostGis = geometries.Select(geom => geom.geoPostGis).ToList();
+            var wkts = geometries.Select(geom => geom.wkt).ToList();
             var boundingBox = 
                 _boundingBoxService.GetBoundingBoxParameter(
-                    databaseConfig, geoPostGis, args.Height, args.Width, args.Scale, args.BorderWidth);
+                    databaseConfig, wkts, args.Height, args.Width, args.Scale, args.BorderWidth);
 
             var configGuid = Guid.NewGuid();
 
@@ -264,8 +264,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
                 using (var requestMessage = new HttpRequestMessage(HttpMethod.Get, requestUri))
                 {
                     Log.Debug("Send PDF request");
-                    var responseMessage = await _httpClient.SendAsync(requestMessage).ConfigureAwait(false);
-                    return responseMessage;
+                    return await _httpClient.SendAsync(requestMessage).ConfigureAwait(false);
                 }
             }
             catch (Exception ex)
@@ -288,10 +287,8 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
         /// <returns>Request URI for intern print service request</returns>
         private Uri BuildImageRequestUri(Guid configGuid)
         {
-            var mapConfigGuid = configGuid;
-
             var webGosHost = Settings.Default.GeosProServicesAppPath;
-            var mapComponentUrl = $"{webGosHost}/render?configGuid={mapConfigGuid}";
+            var mapComponentUrl = $"{webGosHost}/render?configGuid={configGuid}";
             var mapComponentUrlEncoded = HttpUtility.UrlEncode(mapComponentUrl);
             Log.Debug("Map component URL: " + mapComponentUrl);
 
@@ -300,8 +297,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
             
             var requestUrl = pdfServiceUrl + "?url=" + mapComponentUrlEncoded + imageParameter;
             Log.Debug($"PDF service URL: {requestUrl}");
-            var requestUri = new Uri(requestUrl);
-            return requestUri;
+            return new Uri(requestUrl);
         }
 
         private async Task<HttpResponseMessage> GetLayerImage(MapLayer mapLayer, int width, int height, string boundingBox)
@@ -340,8 +336,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
                     }
 
                     Log.Debug("Send WMS request");
-                    var responseMessage = await _httpClient.SendAsync(requestMessage).ConfigureAwait(false);
-                    return responseMessage;
+                    return await _httpClient.SendAsync(requestMessage).ConfigureAwait(false);
                 }
             }
             catch (Exception ex)

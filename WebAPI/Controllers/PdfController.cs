@@ -38,8 +38,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
 		{
 			using (var requestMessage = GetPdfRequestMessage(contentPath, pdfParameters))
 			{
-				IHttpActionResult pdfData = await ExecutePdfRequestAsync(requestMessage).ConfigureAwait(false);
-				return pdfData;
+				return await ExecutePdfRequestAsync(requestMessage).ConfigureAwait(false);
 			}
 		}
 

@@ -152,8 +152,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
 				}
 
 				var fieldGroup = viewObjectConverter.CreateFieldGroup(schema, columnSuffixesByRelation, id, data, lookupRecords, includeJoinedTables);
-				var viewObject = viewObjectConverter.CreateViewObject(id, fieldGroup);
-				return viewObject;
+				return viewObjectConverter.CreateViewObject(id, fieldGroup);
 			}).ToList();
 
 			var tablePageProperties = new ViewObjectGroup { TotalLength = filteredAndUnsortedIds.Count };

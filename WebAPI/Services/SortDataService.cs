@@ -137,9 +137,9 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
             }
             else
             {
-                foreach (var foreignKeyFilterValue in currentTable.ForeignKeyColumns)
+                foreach (var foreignKeyColumn in currentTable.ForeignKeyColumns)
                 {
-                    var mappedIds = idProvider.GetColumnByIdFilteredByValue(currentTable.ParentTableName, currentTable.IdColumn, foreignKeyFilterValue, currentTable.ForeignKeyValues).ToList();
+                    var mappedIds = idProvider.GetColumnByIdFilteredByValue(currentTable.ParentTableName, currentTable.IdColumn, foreignKeyColumn, currentTable.ForeignKeyValues).ToList();
                     var mappedIdsDict = mappedIds.ToDictionary(pair => pair.Key, pair => refSortedList.GetValueOrDefault(pair.Value.ToString()));
                     tableModel[currentTable.ParentTableName].ForeignTableIds.AddRange(sortedList.Keys);
                     GetRootIdsForSortedForeignTables(currentTable.ParentTableName, tableModel, idProvider, mappedIdsDict, sortedList);

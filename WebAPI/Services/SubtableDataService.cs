@@ -59,9 +59,9 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
             var subtableInfos = subtableSettingsProvider.GetSubtableInfos(tableTopicId, tableInterlisName);
 
             var subtables = new List<Subtable>();
-            foreach (var (suptableInterlisName, isOpen) in subtableInfos)
+            foreach (var (subtableInterlisName, isOpen) in subtableInfos)
             {
-                var tableInfo = dataModelProvider.GetInfosByInterlisName(suptableInterlisName);
+                var tableInfo = dataModelProvider.GetInfosByInterlisName(subtableInterlisName);
                 if (!tableInfo.Success)
                 {
                     return Result<IList<Subtable>>.FromError(tableInfo.ToPrettyString());
@@ -81,7 +81,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
                 var foreignKeyColumn = foreignKey.KeyColumn.Name;
 
 
-                var subtableName = suptableInterlisName.Split(':').Last();
+                var subtableName = subtableInterlisName.Split(':').Last();
                 var subtable = new Subtable
                 {
                     Name = subtableName,
@@ -95,7 +95,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services
                 if (foreignIds.Any())
                 {
                     var dialogSettingsProvider = _dialogSettingsProviderFactory.CreateProvider(alias);
-                    var settings = dialogSettingsProvider.GetSubtableSettings(tableTopicId, tableInterlisName, suptableInterlisName);
+                    var settings = dialogSettingsProvider.GetSubtableSettings(tableTopicId, tableInterlisName, subtableInterlisName);
                     subtable.IsList = settings.SettingsList.FirstOrDefault(s => s.Key == "Ansicht")?.Value == "Liste";
 
                     var requestArguments = new DialogRequestArguments { DatabaseAlias = alias, TableName = subtableTableName, IdColumn = geosproConstants.GIDColumn };

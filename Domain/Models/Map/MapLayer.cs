@@ -37,16 +37,16 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Models.Map
         public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue,
             JsonSerializer serializer)
         {
-            var obj = JObject.Load(reader);
+            var jsonObject = JObject.Load(reader);
 
             // All MapLayers have type
-            if (obj["Type"] == null) throw new System.Exception();
-            var t = (MapLayerType)obj["Type"].Value<int>();
+            if (jsonObject["Type"] == null) throw new System.Exception();
+            var layerType = (MapLayerType)jsonObject["Type"].Value<int>();
 
-            switch (t)
+            switch (layerType)
             {
                 case MapLayerType.Wms:
-                    return JsonConvert.DeserializeObject<MapLayerWms>(obj.ToString(), SpecifiedSubclassConversion);
+                    return JsonConvert.DeserializeObject<MapLayerWms>(jsonObject.ToString(), SpecifiedSubclassConversion);
             }
 
             throw new System.Exception();

@@ -43,13 +43,13 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Models.Query
 
         protected string GetAliasedNameOfTableToJoin()
         {
-            var t = GetTableToJoin().TableName;
+            var tableName = GetTableToJoin().TableName;
             if (JoinedTableAlias != null)
             {
-                t = $"{t} AS {t}{JoinedTableAlias}";
+                tableName = $"{tableName} AS {tableName}{JoinedTableAlias}";
             }
 
-            return t;
+            return tableName;
         }
 
         protected string GetForeignKeyColumn()

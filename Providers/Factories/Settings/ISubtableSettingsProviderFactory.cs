@@ -4,6 +4,6 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Factories.Settings
 {
     public interface ISubtableSettingsProviderFactory
     {
-        ISubtableSettingsProvider CreateProvider(string databasAlias);
+        ISubtableSettingsProvider CreateProvider(string databaseAlias);
     }
 }

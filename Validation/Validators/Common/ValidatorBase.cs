@@ -33,11 +33,11 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators.Common
         public virtual IList<ValidationResult> Validate(ViewObject viewObject)
         {
             var validationResults = new List<ValidationResult>();
-            using (var providerIterator = new FieldGroupIterator(viewObject))
+            using (var fieldGroupIterator = new FieldGroupIterator(viewObject))
             {
-                while (providerIterator.HasNext())
+                while (fieldGroupIterator.HasNext())
                 {
-                    FieldGroup fieldGroup = providerIterator.NextNode();
+                    FieldGroup fieldGroup = fieldGroupIterator.NextNode();
                     IList<ValidationResult> validationResult = Validate(fieldGroup, viewObject.Name);
                     validationResults.AddRange(validationResult);
                 }

@@ -21,8 +21,7 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services.Map
 			var provider = _boundingBoxProviderFactory.CreateProvider(databaseConfiguration.Alias);
 			var boundingBox = provider.GetBoundingBox(query);
 			var boundingBoxParameterService = new BoundingBoxParameterService(height, width, scale, borderWidth);
-			var boundingBoxParam = boundingBoxParameterService.BuildBoundingBoxParameter(boundingBox);
-			return boundingBoxParam;
+			return boundingBoxParameterService.BuildBoundingBoxParameter(boundingBox);
 		}
 	}
 }

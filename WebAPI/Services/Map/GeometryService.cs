@@ -14,11 +14,10 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services.Map
 			_geometryProviderFactory = geometryProviderFactory ?? throw new ArgumentNullException(nameof(geometryProviderFactory));
 		}
 
-		public IList<(string TableName, string GeometryWkt)> GetGeometries(DatabaseConfiguration databaseConfiguration, string tableName, string geomColumn, string idColumn, IList<string> ids)
+		public IList<(string GeoJson, string Wkt)> GetGeometries(DatabaseConfiguration databaseConfiguration, string tableName, string geomColumn, string idColumn, IList<string> ids)
 		{
 			var provider = _geometryProviderFactory.CreateProvider(databaseConfiguration);
-			var geometries = provider.GetGeometries(tableName, geomColumn, idColumn, ids);
-			return geometries;
+			return provider.GetGeometries(tableName, geomColumn, idColumn, ids);
 		}
 	}
 }

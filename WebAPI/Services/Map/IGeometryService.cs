@@ -5,6 +5,6 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services.Map
 {
 	public interface IGeometryService
 	{
-		IList<(string TableName, string GeometryWkt)> GetGeometries(DatabaseConfiguration databaseConfiguration, string tableName, string geomColumn, string idColumn, IList<string> ids);
+		IList<(string GeoJson, string Wkt)> GetGeometries(DatabaseConfiguration databaseConfiguration, string tableName, string geomColumn, string idColumn, IList<string> ids);
 	}
 }

@@ -43,8 +43,8 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Services.Map
 					}
 					catch (Exception ex)
 					{
-						string name = System.Text.Encoding.UTF8.GetString(content);
-						Log.Error("WMS request error: " + name, ex);
+						string contentText = System.Text.Encoding.UTF8.GetString(content);
+						Log.Error("WMS request error: " + contentText, ex);
 						mergedImage?.Dispose();
 						return Result<byte[]>.FromError("WMS request error");
 					}

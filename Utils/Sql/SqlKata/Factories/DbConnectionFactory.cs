@@ -8,9 +8,9 @@ namespace Garrolor.CH.Utils.Sql.SqlKata.Factories
         public DbConnection CreateDbConnection(string providerInvariantName, string connectionString)
         {
             var factory = GetDbProviderFactory(providerInvariantName);
-            var factoryFactoryInstance = TryCreateDbConnection(providerInvariantName, factory);
-            factoryFactoryInstance.ConnectionString = connectionString;
-            return factoryFactoryInstance;
+            var connection = TryCreateDbConnection(providerInvariantName, factory);
+            connection.ConnectionString = connectionString;
+            return connection;
         }
 
         private static DbProviderFactory GetDbProviderFactory(string providerInvariantName)
@@ -20,13 +20,13 @@ namespace Garrolor.CH.Utils.Sql.SqlKata.Factories
 
         private static DbConnection TryCreateDbConnection(string providerInvariantName, DbProviderFactory factory)
         {
-            var factoryInstance = factory.CreateConnection();
-            if (factoryInstance == null)
+            var connection = factory.CreateConnection();
+            if (connection == null)
             {
                 throw new InvalidOperationException($"Connection returned by provider factory '{providerInvariantName}' was null.");
             }
 
-            return factoryInstance;
+            return connection;
         }
     }
 }
