@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Garrolor.CH.GeosProServicesApi.Tests
 {
-	/// <summary>Job 12: the report data of the sample rows (data/reports.sql), through the controller of the program's kernel.</summary>
+	/// <summary>The report data of the sample rows (data/reports.sql), through the controller of the program's kernel.</summary>
 	public class ReportTests : IClassFixture<StartedConfiguration>
 	{
 		private const string Database = "geosconnect";

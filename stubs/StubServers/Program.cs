@@ -1,4 +1,4 @@
-// Stand-in for the servers that the map and PDF jobs call and that can't be had here, on one HttpListener at
+// Stand-in for the servers that the map and PDF endpoints call and that can't be had here, on one HttpListener at
 // http://localhost:9090/ (PdfServiceUrl and data/MapServiceConfig.json name it):
 // - the PDF/render service, GET /pdf?url=...: a PDF holding the text of the page at url; with &image=true a PNG of the
 //   app's render page (.../render?configGuid=...): the geometries of that map config drawn in its style, at its size,

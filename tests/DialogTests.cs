@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Garrolor.CH.GeosProServicesApi.Tests
 {
-	/// <summary>The dialog jobs on the sample database, behind the licence filter: the controller from the program's kernel.</summary>
-	public class DialogJobTests : IClassFixture<StartedConfiguration>
+	/// <summary>The dialog endpoints on the sample database, behind the licence filter: the controller from the program's kernel.</summary>
+	public class DialogTests : IClassFixture<StartedConfiguration>
 	{
 		private const string Alias = "geosconnect";
 		private const string Mattenhof = "33333333-0000-4000-8000-000000000001";
@@ -21,7 +21,7 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 
 		private readonly DialogController _controller;
 
-		public DialogJobTests(StartedConfiguration started)
+		public DialogTests(StartedConfiguration started)
 		{
 			_controller = started.Resolve<DialogController>();
 		}
