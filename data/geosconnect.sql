@@ -84,7 +84,8 @@ INSERT INTO dlg_einzugsgebiet (gid, bezeichnung, bemerkung, einwohner, status, p
 		NULL, NULL,
 		'11111111-0000-4000-8000-000000000002', '22222222-0000-4000-8000-000000000003');
 
--- The segments as the dialog writes them: one line per exterior ring vertex after the first, numbered by that vertex.
+-- The segments as the dialog writes them: one line per ring vertex after the first, numbered by that vertex (these
+-- perimeters have no holes: only the exterior ring).
 INSERT INTO dlg_einzugsgebiet_perimeter (g5_gid_, g5_lnum, geometrie)
 SELECT gid, n, ST_MakeLine(previous, geom)
 FROM (

@@ -151,12 +151,14 @@ CREATE TABLE _reg_bemerkungen (
 );
 
 -- Parcel 1234: two owners, and a quarter that belongs to parcel 1235 (Anteile.berechtigtgsref), whose owner the report names.
+-- Parcel 1236 has no ground cover.
 INSERT INTO _reg_mutation (gid, mutationsnummer) VALUES
 	('a1000000-0000-4000-8000-000000000001', '2023-017');
 
 INSERT INTO _reg_grundstueck (gid, nummer, art, gueltigkeit, flaechenmass, technflaeche, datumletzteaenderung, mutref) VALUES
 	('a2000000-0000-4000-8000-000000000001', '1234', 0, 1, 812, 811.6, '20230915', 'a1000000-0000-4000-8000-000000000001'),
-	('a2000000-0000-4000-8000-000000000002', '1235', 0, 1, 240, 239.8, '20190301', NULL);
+	('a2000000-0000-4000-8000-000000000002', '1235', 0, 1, 240, 239.8, '20190301', NULL),
+	('a2000000-0000-4000-8000-000000000003', '1236', 0, 1, 95, 95.2, '20210504', NULL);
 
 INSERT INTO _reg_plan (gid, nummer) VALUES
 	('a3000000-0000-4000-8000-000000000001', '12');

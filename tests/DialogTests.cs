@@ -5,7 +5,9 @@ using System.Web.Http;
 using System.Web.Http.Results;
 using Garrolor.CH.GeosProServicesApi.Domain.Dto.Dialog;
 using Garrolor.CH.GeosProServicesApi.Domain.Dto.Validation;
+using Garrolor.CH.GeosProServicesApi.Persistence.Configuration.Providers;
 using Garrolor.CH.GeosProServicesApi.WebAPI.Controllers;
+using Garrolor.CH.Utils.Sql.SqlKata.Factories;
 using Xunit;
 
 namespace Garrolor.CH.GeosProServicesApi.Tests
@@ -132,10 +134,14 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 		{
 			var liebefeld = GetDialog("dlg_einzugsgebiet", Liebefeld).ViewObjects.Single();
 			Field(liebefeld, "bemerkung").Value = "neu vermessen";
+			Field(liebefeld, "perimeter").Value = "POLYGON Z ((2599800 1199900 0, 2599870 1199900 0, 2599835 1199960 0, 2599800 1199900 0), (2599830 1199910 0, 2599840 1199910 0, 2599835 1199920 0, 2599830 1199910 0))";
 
 			Assert.IsType<OkNegotiatedContentResult<ViewObject>>(_controller.UpdateDialogByTableNameAndId(Alias, liebefeld));
 
 			Assert.Equal("neu vermessen", Field(GetDialog("dlg_einzugsgebiet", Liebefeld).ViewObjects.Single(), "bemerkung").Value);
+			// the boundary segments of both rings: three of the exterior ring, three of the hole
+			var database = new QueryFactoryFactory().CreateQueryFactory("Npgsql", DatabaseConfigurationProvider.Get(Alias).ConnectionString);
+			Assert.Equal(6L, ((dynamic)database.Select("SELECT count(*) AS segments FROM dlg_einzugsgebiet_perimeter WHERE g5_gid_ = @gid", new { gid = Liebefeld }).Single()).segments);
 		}
 
 		[Theory]

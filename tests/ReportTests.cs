@@ -65,6 +65,15 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 		}
 
 		[Fact]
+		public void FlaechenverzeichnisOfAParcelWithoutGroundCoverListsNone()
+		{
+			var report = GetReport<ReportFlaechenverzeichnis>("flaechenverzeichnis", "a2000000-0000-4000-8000-000000000003");
+
+			Assert.Equal("1236", report.GrundstuecksNr);
+			Assert.Empty(report.Bodenbedeckungen);
+		}
+
+		[Fact]
 		public void SchachtprotokollOfNormschachtKS101()
 		{
 			var report = GetReport<ReportSchachtprotokoll>("schachtprotokollNS", "c4000000-0000-4000-8000-000000000001");

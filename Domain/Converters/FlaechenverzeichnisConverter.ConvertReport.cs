@@ -84,7 +84,8 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Converters
                         })).
                 ToList();
 
-            report.Bodenbedeckungen = queryResult.GroupBy((record) => (record.KulturartenID ?? record.kulturartenid)).Select((group) =>
+            report.Bodenbedeckungen = queryResult.Where(
+                (record) => (record.KulturartenID ?? record.kulturartenid) != null).GroupBy((record) => (record.KulturartenID ?? record.kulturartenid)).Select((group) =>
             {
                 var record = group.First();
                 return new Bodenbedeckung {

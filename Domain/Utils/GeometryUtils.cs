@@ -114,11 +114,11 @@ namespace Garrolor.CH.GeosProServicesApi.Domain.Utils
                             EXECUTE 'SELECT ST_GeomFromText(' || quote_literal(wkt) || ')' INTO polygonGeometry;
                             EXECUTE 'DELETE FROM ' || tableName || ' WHERE ' || refColumn || ' = ' || quote_literal(parentGid);
 
-                            FOR pointRecord IN SELECT (ST_DumpPoints(ST_ExteriorRing(polygonGeometry))).*
+                            FOR pointRecord IN SELECT (ST_DumpPoints(polygonGeometry)).*
                             LOOP
-                                IF lastPoint IS NOT NULL THEN
+                                IF pointRecord.path[2] > 1 THEN
                                     EXECUTE 'INSERT INTO ' || tableName || '(' || refColumn || ',' || geometryColumn || ', ' || seqColumn || ')
-                                    VALUES (' || quote_literal(parentGid) || ',''' || ST_AsText(ST_Force3D(ST_MakeLine(lastPoint, pointRecord.geom))) || ''',' || pointRecord.path[1] || ')';
+                                    VALUES (' || quote_literal(parentGid) || ',''' || ST_AsText(ST_Force3D(ST_MakeLine(lastPoint, pointRecord.geom))) || ''',' || pointRecord.path[2] || ')';
                                 END IF;
                                 lastPoint := pointRecord.geom;
                             END LOOP;
