@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using Garrolor.CH.GeosProServicesApi.Domain.Converters;
 using Garrolor.CH.GeosProServicesApi.Domain.Services;
 using Garrolor.CH.GeosProServicesApi.Domain.Utils;
 using Garrolor.CH.GeosProServicesApi.Persistence.Configuration;
 using Garrolor.CH.GeosProServicesApi.Providers.Factories.Settings;
+using Garrolor.CH.Utils.Sql.SqlKata.Factories;
 using Xunit;
 
 namespace Garrolor.CH.GeosProServicesApi.Tests
@@ -22,6 +24,28 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 			Assert.Equal("##code##bezeichnung", settings.Settings["LookupAttribut-nutzungsartref"]);
 			Assert.Equal("ch100000", settings.Settings["StandardOidPrefix"]);
 			Assert.Contains(settings.SettingsList, setting => setting.Key == "Visible-name_1" && setting.User == "geosadmin");
+		}
+
+		[Fact]
+		public void EachQueryFactoryFactoryConnectsThroughTheConnectionFactoryItIsGiven()
+		{
+			new QueryFactoryFactory().CreateQueryFactory("Npgsql", "Host=localhost");
+			var recording = new RecordingConnectionFactory();
+
+			new QueryFactoryFactory(recording).CreateQueryFactory("Npgsql", "Host=localhost");
+
+			Assert.Equal("Npgsql", recording.Requested);
+		}
+
+		private sealed class RecordingConnectionFactory : IDbConnectionFactory
+		{
+			public string Requested { get; private set; }
+
+			public DbConnection CreateDbConnection(string providerInvariantName, string connectionString)
+			{
+				Requested = providerInvariantName;
+				return new DbConnectionFactory().CreateDbConnection(providerInvariantName, connectionString);
+			}
 		}
 
 		[Fact]

@@ -10,11 +10,11 @@ namespace Garrolor.CH.Utils.Sql.SqlKata.Factories
     /// </summary>
     public class QueryFactoryFactory : IQueryFactoryFactory
     {
-        private static IDbConnectionFactory _dbConnectionFactory;
+        private readonly IDbConnectionFactory _dbConnectionFactory;
 
         public QueryFactoryFactory(IDbConnectionFactory factory)
         {
-            _dbConnectionFactory ??= factory;
+            _dbConnectionFactory = factory;
         }
 
         public QueryFactoryFactory()
