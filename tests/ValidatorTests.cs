@@ -79,6 +79,7 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 		[InlineData("einwohner", 1200, null)]
 		[InlineData("einwohner", "1200", null)]
 		[InlineData("einwohner", "viele", "Int32")]
+		[InlineData("einwohner", "12.5", "Int32")]
 		[InlineData("bezeichnung", 5, "String")]
 		[InlineData("einwohner", null, null)]
 		public void DataTypeMustMatchTheModelOrParseAsNumber(string field, object value, string expectedType)

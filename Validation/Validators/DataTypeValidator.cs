@@ -23,7 +23,7 @@ namespace Garrolor.CH.GeosProServicesApi.Validation.Validators
                 {
                     if (fieldObject.Type.IsNumeric())
                     {
-                        var isParseable = double.TryParse(fieldObject.Value?.ToString(), out _);
+                        var isParseable = fieldObject.Type == typeof(int) ? int.TryParse(fieldObject.Value?.ToString(), out _) : double.TryParse(fieldObject.Value?.ToString(), out _);
                         if (isParseable) continue;
                     }
                         
