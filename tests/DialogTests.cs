@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -142,6 +143,20 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 			// the boundary segments of both rings: three of the exterior ring, three of the hole
 			var database = new QueryFactoryFactory().CreateQueryFactory("Npgsql", DatabaseConfigurationProvider.Get(Alias).ConnectionString);
 			Assert.Equal(6L, ((dynamic)database.Select("SELECT count(*) AS segments FROM dlg_einzugsgebiet_perimeter WHERE g5_gid_ = @gid", new { gid = Liebefeld }).Single()).segments);
+		}
+
+		[Fact]
+		public void UpdateThatFailsInASubtableRowLeavesTheRowAsItWas()
+		{
+			var mattenhof = GetDialog("dlg_einzugsgebiet", Mattenhof).ViewObjects.Single();
+			Field(mattenhof, "bemerkung").Value = "halb gespeichert";
+			var controls = Content<IList<Subtable>>(_controller.GetSubtableDialogData(Alias, "dlg_einzugsgebiet", Mattenhof)).Single();
+			Field(controls.ViewObjects[0], "datum").Value = "2024-01-18T10:00:00"; // longer than the column's 14 characters
+			mattenhof.SubTables.Add(controls);
+
+			Assert.ThrowsAny<Exception>(() => _controller.UpdateDialogByTableNameAndId(Alias, mattenhof));
+
+			Assert.Equal("Mischsystem", Field(GetDialog("dlg_einzugsgebiet", Mattenhof).ViewObjects.Single(), "bemerkung").Value);
 		}
 
 		[Theory]

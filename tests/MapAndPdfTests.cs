@@ -97,6 +97,7 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 		[InlineData("{'databaseAlias': 'geosconnect', 'tableName': 'dlg_einzugsgebiet', 'idColumn': 'nummer', 'ids': '1'}", HttpStatusCode.BadRequest, "idColumn << nummer >> not found")]
 		[InlineData("{'databaseAlias': 'geosconnect', 'tableName': 'dlg_gemeinde', 'idColumn': 'gid', 'ids': '1'}", HttpStatusCode.BadRequest, "no geometry column")]
 		[InlineData("{'databaseAlias': 'geosconnect', 'tableName': 'dlg_einzugsgebiet', 'idColumn': 'gid', 'ids': '1'}", HttpStatusCode.BadRequest, "No geometry found")]
+		[InlineData("{'databaseAlias': 'geosconnect', 'tableName': 'dlg_einzugsgebiet', 'idColumn': 'gid', 'ids': '" + Mattenhof + "', 'backgroundAlias': 'offline', 'width': 200, 'height': 160}", HttpStatusCode.NotFound, "WMS request error")]
 		public void MapRequestsTheCodeRefusesAreAnsweredWithTheReason(string body, HttpStatusCode status, string reason)
 		{
 			var response = PostMap(body);

@@ -326,10 +326,15 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
       }
 
       var dialogDataProvider = _dialogDataProviderFactory.CreateProvider(databaseAlias);
-      dialogDataProvider.UpdateViewObject(viewObject);
-      foreach (var subtable in viewObject.SubTables)
+      using (TransactionScope transactionScope = new TransactionScope())
       {
-        subtable.ViewObjects.ForEach(subViewObject => { dialogDataProvider.UpdateViewObject(subViewObject); });
+        dialogDataProvider.UpdateViewObject(viewObject);
+        foreach (var subtable in viewObject.SubTables)
+        {
+          subtable.ViewObjects.ForEach(subViewObject => { dialogDataProvider.UpdateViewObject(subViewObject); });
+        }
+
+        transactionScope.Complete();
       }
 
       return Ok(viewObject);

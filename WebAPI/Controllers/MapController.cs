@@ -222,12 +222,14 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
             foreach (var layerResponse in layerTasks.Select(x => x.Result).ToList())
             {
                 var layerContent = await layerResponse.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                if (!layerResponse.IsSuccessStatusCode) return ServiceError("WMS request error", layerResponse.StatusCode, layerContent);
                 layerContents.Add(layerContent);
             }
   
             var foregroundResponse = await foregroundImageTask.ConfigureAwait(false);
             var foregroundContent = await foregroundResponse.Content.ReadAsByteArrayAsync()
                 .ConfigureAwait(false);
+            if (!foregroundResponse.IsSuccessStatusCode) return ServiceError("Print service error", foregroundResponse.StatusCode, foregroundContent);
 
             Result<byte[]> result = ImageService.MergeImagesAndConvert(foregroundContent, layerContents, imageFormat);
             if (!result.Success) return Content(HttpStatusCode.InternalServerError, new HttpError("Error merge layer images"));
@@ -254,6 +256,13 @@ namespace Garrolor.CH.GeosProServicesApi.WebAPI.Controllers
             Log.Debug("get map config");
             if (!MapConfigCache.TryGetValue(guid, out MapConfig result)) return StatusCode(HttpStatusCode.Gone);
             return Ok(result);
+        }
+
+        private IHttpActionResult ServiceError(string message, HttpStatusCode statusCode, byte[] content)
+        {
+            var error = $"{message} ({statusCode}): {Encoding.UTF8.GetString(content)}";
+            Log.Error(error);
+            return Content(statusCode, new HttpError(error));
         }
 
         private async Task<HttpResponseMessage> GetForegroundImage(Guid configGuid)
