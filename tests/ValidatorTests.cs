@@ -1,15 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Garrolor.CH.GeosProServicesApi.Domain.Constants;
 using Garrolor.CH.GeosProServicesApi.Domain.Dto.Dialog;
 using Garrolor.CH.GeosProServicesApi.Domain.Dto.Validation;
+using Garrolor.CH.GeosProServicesApi.Persistence.Configuration;
 using Garrolor.CH.GeosProServicesApi.Providers.Dialog;
 using Garrolor.CH.GeosProServicesApi.Providers.Factories.Dialog;
 using Garrolor.CH.GeosProServicesApi.Validation;
 using Garrolor.CH.GeosProServicesApi.Validation.Validators;
 using Garrolor.CH.GeosProServicesApi.Validation.Validators.Common;
 using Garrolor.CH.GeosProServicesApi.Validation.Validators.Spatial;
+using Garrolor.CH.Utils.Sql.SqlKata.Factories;
 using Xunit;
 
 namespace Garrolor.CH.GeosProServicesApi.Tests
@@ -128,6 +131,14 @@ namespace Garrolor.CH.GeosProServicesApi.Tests
 			var results = new WktValidator(RulesSample.Provider, PostGis).Validate(Row((field, wkt)));
 
 			Assert.Equal(refused ? new[] { (ValidationError.WktIsInvalid, field) } : new (ValidationError, string)[0], Errors(results));
+		}
+
+		[Fact]
+		public void AnUnreachableDatabaseIsNoInvalidGeometry()
+		{
+			var offline = new GeometryValidationProvider(new QueryFactoryFactory().CreateQueryFactory("Npgsql", "Host=localhost;Port=1;Database=geosconnect;Username=geos;Password=geos"), DatabaseType.PostGreSQL);
+
+			Assert.ThrowsAny<Exception>(() => new WktValidator(RulesSample.Provider, offline).Validate(Row()));
 		}
 
 		[Theory]

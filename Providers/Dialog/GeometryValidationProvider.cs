@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
 using Garrolor.CH.GeosProServicesApi.Persistence.Configuration;
 using Garrolor.CH.Utils.Sql.SqlKata;
 using log4net;
+using Npgsql;
 
 namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
 {
@@ -37,7 +39,7 @@ namespace Garrolor.CH.GeosProServicesApi.Providers.Dialog
             {
                 return Convert.ToBoolean(GetValue(sql, new { wkt, epsg }, "isvalid"));
             }
-            catch (Exception exception)
+            catch (Exception exception) when (exception is PostgresException { SqlState: "XX000" } || exception is SqlException { Number: 6522 })
             {
                 Log.Debug($"geometry '{wkt}' is not valid: {exception.Message}");
                 return false;
